@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DefineModel;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// 地图上的关卡数字
+/// </summary>
+public class MapStageNum : MonoBehaviour
+{
+    // Use this for initialization
+    void Start()
+    {
+
+    }
+
+}
