@@ -1,4 +1,4 @@
-using DefineModel;
+using static DefineModel;
 using LitJson;
 using System.Collections.Generic;
 using UnityEngine;

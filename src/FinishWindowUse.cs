@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using DefineModel;
+using static DefineModel;
 
 public class FinishWindowUse : MonoBehaviour {
 	private int chapter; 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using DefineModel;
+using static DefineModel;
 using LitJson;
 
 /// <summary>
@@ -149,7 +149,7 @@ public class GraphSkillUse : MonoBehaviour
             bool isRightAngle = false;
             foreach (var item in EventAngle)
             {
-                if(item.GetComponent<AngleUse>().MyType==AngleUse.AngleType.RightAngle)
+                if(item.GetComponent<AngleUse>().MyType==AngleUse.AngleType.Right)
                 {
                     isRightAngle = true;
                     break;
@@ -360,7 +360,7 @@ public class GraphSkillUse : MonoBehaviour
         {
             foreach (var item in EventAngle)
             {
-                if(item.GetComponent<AngleUse>().MyType==AngleUse.AngleType.RightAngle)
+                if(item.GetComponent<AngleUse>().MyType==AngleUse.AngleType.Right)
                 {
                     return;
                 }
@@ -681,7 +681,7 @@ public class GraphSkillUse : MonoBehaviour
             {
                 GameObject originAngle = angles[i];
                 var originAngle1 = originAngle.GetComponent<AngleUse>();
-                if (originAngle1.MyType==AngleUse.AngleType.RightAngle)
+                if (originAngle1.MyType==AngleUse.AngleType.Right)
                 {
                     continue;
                 }
@@ -695,7 +695,7 @@ public class GraphSkillUse : MonoBehaviour
                     targetAngle = angles[i + 1];
                 }
                 var targetAngle1 = targetAngle.GetComponent<AngleUse>();
-                if (targetAngle1.MyType == AngleUse.AngleType.RightAngle)
+                if (targetAngle1.MyType == AngleUse.AngleType.Right)
                 {
                     continue;
                 }

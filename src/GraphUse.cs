@@ -343,7 +343,7 @@ public class GraphUse : MonoBehaviour
                 AngleUse angleUse = angle.GetComponent<AngleUse>();
                 AngleUse chooseAngleUse = ChooseAngle[0].GetComponent<AngleUse>();
                 //等腰三角形 可以 有两个其他的角
-                if (ChooseAngle.Count == 2 && angleUse.MyType == AngleUse.AngleType.无)
+                if (ChooseAngle.Count == 2 && angleUse.MyType == AngleUse.AngleType.Right)
                 {
                     ChooseAngle.Add(angle);
                     var v1 = ChooseAngle.Count % 5;
@@ -355,7 +355,7 @@ public class GraphUse : MonoBehaviour
                 {
                     // Angles of type 无 match each other without any group check, so any set of
                     // them can be chosen together.
-                    if (angleUse.MyType == AngleUse.AngleType.无)
+                    if (angleUse.MyType == AngleUse.AngleType.Right)
                     {
                         ChooseAngle.Add(angle);
                         var v1 = ChooseAngle.Count % 5;
@@ -406,7 +406,7 @@ public class GraphUse : MonoBehaviour
                         MyType = GraphType.等腰三角形;
                         StartCoroutine(IconUpgrade());
                     }
-                    else if (ChooseAngle.Count == 1 && angle.GetComponent<AngleUse>().MyType == AngleUse.AngleType.无)
+                    else if (ChooseAngle.Count == 1 && angle.GetComponent<AngleUse>().MyType == AngleUse.AngleType.Right)
                     {
                         graphSkill.ShowChooseAngleEffect();
                         MyType = GraphType.直角三角形;
@@ -420,7 +420,7 @@ public class GraphUse : MonoBehaviour
                     if (ChooseAngle.Count == 1)
                     {
                         //判断angle是否是无角度 用于等腰直角三角形的进化
-                        if (angle.GetComponent<AngleUse>().MyType == AngleUse.AngleType.无)
+                        if (angle.GetComponent<AngleUse>().MyType == AngleUse.AngleType.Right)
                         {
                             graphSkill.ShowChooseAngleEffect();
                             MyType = GraphType.等腰直角三角形;
@@ -431,7 +431,7 @@ public class GraphUse : MonoBehaviour
                     else if (ChooseAngle.Count == 3)
                     {
                         //判断ChooseAngle[2]是不是无角度
-                        if (ChooseAngle[2].GetComponent<AngleUse>().MyType == AngleUse.AngleType.无)
+                        if (ChooseAngle[2].GetComponent<AngleUse>().MyType == AngleUse.AngleType.Right)
                         {
                             //等腰直角三角形
                             graphSkill.ShowChooseAngleEffect();

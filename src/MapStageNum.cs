@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DefineModel;
+using static DefineModel;
 using UnityEngine.SceneManagement;
 
 /// <summary>

@@ -73,7 +73,7 @@ public class ParallelAngleLinesUse : MonoBehaviour {
 		}
 		// Only the last angle in the group is tested, so an earlier hit is overwritten by a later
 		// miss.
-		if (ChooseAngle[0].GetComponent<AngleUse>().MyType == AngleType.角)
+		if (ChooseAngle[0].GetComponent<AngleUse>().MyType == AngleUse.AngleType.Other)
 		{
 			foreach (var item in AngleLineGroups)
 			{
@@ -116,7 +116,7 @@ public class ParallelAngleLinesUse : MonoBehaviour {
 		if (EventAngle.Contains(angle))
 		{
 			// ChooseAngle[0] must exist; calling this before AddAngle throws.
-			if (ChooseAngle[0].GetComponent<AngleUse>().MyType == AngleType.角)
+			if (ChooseAngle[0].GetComponent<AngleUse>().MyType == AngleUse.AngleType.Other)
 			{
 				ChooseAngle.Add(angle);
 			}

@@ -259,7 +259,7 @@ public class ParallelAttributeUse : MonoBehaviour {
 					//是否相同，是则连线
 					GameObject val = ThreePointAngle(anglePoint_0, imgCrossPoint, anglePoint_1);
 					AngleUse angle = val.GetComponent<AngleUse>();
-					if(angle.IsSameGroup(_crossAngle) || angle.MyType == AngleType.角)
+					if(angle.IsSameGroup(_crossAngle) || angle.MyType == AngleUse.AngleType.Other)
 					{
 						CreateParallelLine(_parallelLine, _magneticLine);
 					}

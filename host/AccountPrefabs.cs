@@ -1,0 +1,7 @@
+namespace Host
+{
+    static class AccountPrefabs
+    {
+        public static void Register() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Host
+{
+    static class MenuScenes
+    {
+        public static void Register() { }
+    }
+}

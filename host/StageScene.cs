@@ -1,0 +1,7 @@
+namespace Host
+{
+    static class StageScene
+    {
+        public static void Register() { }
+    }
+}

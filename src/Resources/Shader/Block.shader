@@ -1,0 +1,1 @@
+// Shader/Block: blank placeholder shader for the engine stand-in (content ignored).

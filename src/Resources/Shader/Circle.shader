@@ -1,0 +1,1 @@
+// Shader/Circle: blank placeholder shader for the engine stand-in (content ignored).

@@ -1,0 +1,1 @@
+// Shader/Fog: blank placeholder shader for the engine stand-in (content ignored).

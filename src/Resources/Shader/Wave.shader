@@ -1,0 +1,1 @@
+// Shader/Wave: blank placeholder shader for the engine stand-in (content ignored).
