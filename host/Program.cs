@@ -23,7 +23,7 @@ namespace Host
             string line;
             while (!session.Quit && (line = Console.ReadLine()) != null)
                 session.Execute(line);
-            if (!session.Quit) session.Close();
+            session.Close();
             server?.Dispose();
             return 0;
         }

@@ -152,11 +152,20 @@ namespace Host
             return new PointerEventData { position = pos, pressPosition = press, delta = delta, clickCount = 1 };
         }
 
-        void Pointer(GameObject target, EventTriggerType type, PointerEventData data)
+        GameObject Pointer(GameObject target, EventTriggerType type, PointerEventData data)
         {
             // As in Unity, an exception in a handler is logged and the game goes on.
-            try { ExecuteEvents.Send(target, type, data); }
-            catch (Exception e) { Debug.LogException(e); }
+            try { return ExecuteEvents.Send(target, type, data); }
+            catch (Exception e) { Debug.LogException(e); return null; }
+        }
+
+        /// <summary>The first active object from go up its parents with an enabled click handler.</summary>
+        static GameObject ClickHandler(GameObject go)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+                if (t.gameObject.activeInHierarchy && t.GetComponents<Component>().Any(c => c is IPointerClickHandler && (!(c is Behaviour b) || b.isActiveAndEnabled)))
+                    return t.gameObject;
+            return null;
         }
 
         bool Tap(string[] w, bool atCentre)
@@ -169,11 +178,12 @@ namespace Host
             if (points.Count > 1)
                 for (int i = 0; i < points.Count; i++) Input.Touches.Add(new Touch { fingerId = i, position = points[i], phase = TouchPhase.Began });
             Input.SetButton(0, true);
-            Pointer(go, EventTriggerType.PointerDown, Data(points[0], points[0], Vector2.zero));
+            // As in Unity, the click goes only to the object that took the press (or, if none did, the click handler).
+            GameObject pressed = Pointer(go, EventTriggerType.PointerDown, Data(points[0], points[0], Vector2.zero)) ?? ClickHandler(go);
             Engine.Frame();
             Input.SetButton(0, false);
             Pointer(go, EventTriggerType.PointerUp, Data(points[0], points[0], Vector2.zero));
-            Pointer(go, EventTriggerType.PointerClick, Data(points[0], points[0], Vector2.zero));
+            if (pressed != null && pressed == ClickHandler(go)) Pointer(go, EventTriggerType.PointerClick, Data(points[0], points[0], Vector2.zero));
             Input.Touches.Clear();
             Engine.Frame();
             return true;
@@ -256,7 +266,8 @@ namespace Host
                     case Text x: info.Add("text \"" + x.text + "\""); break;
                     case Image x:
                         info.Add("image " + (x.sprite != null ? x.sprite.name : "-") + " " + Colour(x.color)
-                                 + (x.fillAmount < 1 ? string.Format(CultureInfo.InvariantCulture, " fill {0:0.##}", x.fillAmount) : ""));
+                                 + (x.fillAmount < 1 ? string.Format(CultureInfo.InvariantCulture, " fill {0:0.##}", x.fillAmount) : "")
+                                 + (x.material.name != "Default UI Material" ? " material " + x.material.name : ""));
                         break;
                     case InputField x: info.Add("input \"" + x.text + "\""); break;
                     case Button x: info.Add(x.interactable ? "button" : "button (disabled)"); break;

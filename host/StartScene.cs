@@ -25,7 +25,10 @@ namespace Host
             Build.Camera("Main Camera", "MainCamera");
             GameObject audio = new GameObject("AudioManager");
             audio.tag = "Instance";
-            audio.Add<AudioManager>();
+            AudioManager sounds = audio.Add<AudioManager>();
+            sounds.ChangeStage = Resources.Load<AudioClip>("Audio/retourCarte");
+            sounds.GraphUpdate = Resources.Load<AudioClip>("Audio/win-win-double-short-chimes");
+            sounds.LineClick = Resources.Load<AudioClip>("Audio/Tack");
 
             Transform canvas = Build.Canvas("Canvas").transform;
             GameObject page = Build.UI("StartPage", canvas, 0, 0, Screen.width, Screen.height);

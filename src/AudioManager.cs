@@ -37,6 +37,7 @@ public class AudioManager : MonoBehaviour {
 
 		Instance = this;
 		DontDestroyOnLoad( gameObject );
+		SceneManager.sceneLoaded += SceneManager_sceneLoaded;
 	}
 
 	// 静态音效

@@ -355,9 +355,11 @@ namespace UnityEngine.UI
             }
         }
 
-        // The host's typing: each character is limited, validated and appended, then editing ends.
+        // The host's typing: focusing selects all (Unity's onFocusSelectAll), so the old text is
+        // replaced; each character is limited, validated and appended, then editing ends.
         public void Type(string s)
         {
+            text = "";
             foreach (char ch in s)
             {
                 if (characterLimit > 0 && m_Text.Length >= characterLimit) break;
