@@ -29,6 +29,7 @@ namespace Host
             AccountPrefabs.Register();
             MenuScenes.Register();
             StageScene.Register();
+            GuidePrefabs.Register();
             NetWorkControl.HttpRequestList.Clear();
         }
 

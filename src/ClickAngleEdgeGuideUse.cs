@@ -179,13 +179,15 @@ public class ClickAngleEdgeGuideUse: GuideUse
         }
         // The next step is started only after the click finishes. Every step runs in a new
         // coroutine, so StopAllCoroutines ends the whole chain at once.
+        // The lines are counted in the line pass and the angles in the angle pass.
+        int count = clickType == 1 ? angleList.Count : lineList.Count;
         StartCoroutine(ClickGameObject(go, pointPos, call,() => {
-            if (index < lineList.Count - 1)
+            if (index < count - 1)
             {
                 index++;
                 StartCoroutine(Move(index, clickType, call));
             }
-            else if(index == lineList.Count - 1)
+            else if(index == count - 1)
             {
                 // clickType 0 goes through the lines, then index resets to 0 and clickType 1 goes
                 // through the angles; after that End runs.

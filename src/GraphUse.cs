@@ -560,7 +560,7 @@ public class GraphUse : MonoBehaviour
             {
                 if (ChooseParallelLines.Count == 1)
                 {
-                    ParallelFlagSlider[] flags = ChooseParallelLines[0].GetComponentsInChildren<ParallelFlagSlider>();
+                    ParallelFlagSlider[] flags = Array.FindAll(UsualPanelUse.Instance.GetComponentsInChildren<ParallelFlagSlider>(), f => f.Line == ChooseParallelLines[0]);
                     foreach (ParallelFlagSlider pfs in flags)
                     {
                         if (pfs.ParallelGroup == parallelGroup)
@@ -574,7 +574,7 @@ public class GraphUse : MonoBehaviour
                 else if (ChooseParallelLines.Count ==3)
                 {
                     //如果选择的线都在2个以上，那就一定至少有2对平行线，那么新选择的线一定会和最后选择的产生联系
-                    ParallelFlagSlider[] flags = ChooseParallelLines[2].GetComponentsInChildren<ParallelFlagSlider>();
+                    ParallelFlagSlider[] flags = Array.FindAll(UsualPanelUse.Instance.GetComponentsInChildren<ParallelFlagSlider>(), f => f.Line == ChooseParallelLines[2]);
                     foreach (ParallelFlagSlider pfs in flags)
                     {
                         if (pfs.ParallelGroup == parallelGroup)

@@ -19,6 +19,7 @@ public class GuideManager : MonoBehaviour {
 
 	void Start() {
 		Instance = this;
+		GetGuideRecord();
 
 		stageGuide["stage_01_01"] = "Guide/guide0101";
 		stageGuide["stage_01_06"] = "Guide/guide0106";
@@ -56,6 +57,7 @@ public class GuideManager : MonoBehaviour {
 
 		if( teachList.Contains( stage ) == false && guideDic.TryGetValue( stage, out path1 ) ) {
 			teach = true;
+			teachList.Add( stage );
 
 			CreateGuideUI();
 
@@ -121,14 +123,14 @@ public class GuideManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Runs when this object is destroyed, reading the stored record into the list.
+	/// Runs when this object is destroyed (at quit, as it survives scene loads), saving the record.
 	/// </summary>
 	void OnDestroy() {
 		SaveGuideRecord();
 	}
 
 	// 保存已经看过的引导
-	private void GetGuideRecord() {
+	private void SaveGuideRecord() {
 		string tmp = string.Empty;
 		for( int i = 0; i < teachList.Count; ++i ) {
 			tmp += teachList[i];
@@ -141,9 +143,9 @@ public class GuideManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// An empty stored string splits into one empty entry.
+	/// Reads the stored record into the list; an empty stored string splits into one empty entry.
 	/// </summary>
-	private void SaveGuideRecord() {
+	private void GetGuideRecord() {
 		if( PlayerPrefs.HasKey( guideKey ) ) {
 			string[] strs = PlayerPrefs.GetString( guideKey ).Split('#');
 			teachList.AddRange( strs );

@@ -15,6 +15,9 @@ public class ScaleGuideUse : GuideUse
     {
         base.Guide(call);
         transform.localScale = Vector3.one;
+        // The panel's scale is saved here so both the normal finish and Stop, even one before the
+        // zoom begins, can restore it.
+        originScale = UsualPanelUse.Instance.transform.localScale;
         StartCoroutine(PointDown(call));
     }
 
@@ -32,8 +35,6 @@ public class ScaleGuideUse : GuideUse
     {
         transform.GetChild(0).localScale = Vector3.zero;
         transform.GetChild(1).localScale = Vector3.one;
-        // The panel's scale is saved here so both the normal finish and Stop can restore it.
-        originScale = UsualPanelUse.Instance.transform.localScale;
         Vector3 targetScale = new Vector3(originScale.x + scale, originScale.y + scale, 0);
         float speed = 5;
         float t = 0;
@@ -66,7 +67,7 @@ public class ScaleGuideUse : GuideUse
     IEnumerator Stop()
     {
         yield return new WaitForEndOfFrame();
-        // Restores the scale saved when Move began.
+        // Restores the scale saved when the guide began.
         UsualPanelUse.Instance.transform.localScale = originScale;
         gameObject.transform.localScale = Vector3.zero;
         yield return new WaitForEndOfFrame();

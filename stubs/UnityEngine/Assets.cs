@@ -46,7 +46,7 @@ namespace UnityEngine
                 GameObject prefab = Engine.GetPrefab(path);
                 if (prefab != null || type == typeof(GameObject)) return prefab;
             }
-            string key = type.Name + ":" + path;
+            string key = Environment.GetEnvironmentVariable("GAME_RESOURCES") + ">" + type.Name + ":" + path;
             if (cache.TryGetValue(key, out Object o)) return o;
             string name = Path.GetFileName(path);
             string file;
