@@ -153,18 +153,18 @@ namespace Host
             return new PointerEventData { position = pos, pressPosition = press, delta = delta, clickCount = 1 };
         }
 
-        GameObject Pointer(GameObject target, EventTriggerType type, PointerEventData data)
+        GameObject Pointer(GameObject target, EventTriggerType type, PointerEventData data, bool bubble = true)
         {
             // As in Unity, an exception in a handler is logged and the game goes on.
-            try { return ExecuteEvents.Send(target, type, data); }
+            try { return ExecuteEvents.Send(target, type, data, bubble); }
             catch (Exception e) { Debug.LogException(e); return null; }
         }
 
-        /// <summary>The first active object from go up its parents with an enabled click handler.</summary>
-        static GameObject ClickHandler(GameObject go)
+        /// <summary>The first active object from go up its parents with an enabled T handler.</summary>
+        static GameObject Handler<T>(GameObject go)
         {
             for (Transform t = go.transform; t != null; t = t.parent)
-                if (t.gameObject.activeInHierarchy && t.GetComponents<Component>().Any(c => c is IPointerClickHandler && (!(c is Behaviour b) || b.isActiveAndEnabled)))
+                if (t.gameObject.activeInHierarchy && t.GetComponents<Component>().Any(c => c is T && (!(c is Behaviour b) || b.isActiveAndEnabled)))
                     return t.gameObject;
             return null;
         }
@@ -180,11 +180,11 @@ namespace Host
                 for (int i = 0; i < points.Count; i++) Input.Touches.Add(new Touch { fingerId = i, position = points[i], phase = TouchPhase.Began });
             Input.SetButton(0, true);
             // As in Unity, the click goes only to the object that took the press (or, if none did, the click handler).
-            GameObject pressed = Pointer(go, EventTriggerType.PointerDown, Data(points[0], points[0], Vector2.zero)) ?? ClickHandler(go);
+            GameObject pressed = Pointer(go, EventTriggerType.PointerDown, Data(points[0], points[0], Vector2.zero)) ?? Handler<IPointerClickHandler>(go);
             Engine.Frame();
             Input.SetButton(0, false);
             Pointer(go, EventTriggerType.PointerUp, Data(points[0], points[0], Vector2.zero));
-            if (pressed != null && pressed == ClickHandler(go)) Pointer(go, EventTriggerType.PointerClick, Data(points[0], points[0], Vector2.zero));
+            if (pressed != null && pressed == Handler<IPointerClickHandler>(go)) Pointer(go, EventTriggerType.PointerClick, Data(points[0], points[0], Vector2.zero));
             Input.Touches.Clear();
             Engine.Frame();
             return true;
@@ -222,23 +222,26 @@ namespace Host
         void RunDrag(GameObject go, List<Vector2[]> path)
         {
             Vector2 press = path[0][0];
+            // As in Unity, the drag events go to the first object that takes Drag, and no further: a slider
+            // takes Drag but not BeginDrag/EndDrag, so those reach no one.
+            GameObject drag = Handler<IDragHandler>(go);
             SetFingers(path[0], null, TouchPhase.Began);
             Input.SetButton(0, true);
             Pointer(go, EventTriggerType.PointerDown, Data(press, press, Vector2.zero));
-            Pointer(go, EventTriggerType.InitializePotentialDrag, Data(press, press, Vector2.zero));
+            Pointer(drag, EventTriggerType.InitializePotentialDrag, Data(press, press, Vector2.zero), false);
             Engine.Frame();
-            Pointer(go, EventTriggerType.BeginDrag, Data(press, press, Vector2.zero));
+            Pointer(drag, EventTriggerType.BeginDrag, Data(press, press, Vector2.zero), false);
             for (int i = 1; i < path.Count; i++)
             {
                 SetFingers(path[i], path[i - 1], TouchPhase.Moved);
-                Pointer(go, EventTriggerType.Drag, Data(path[i][0], press, path[i][0] - path[i - 1][0]));
+                Pointer(drag, EventTriggerType.Drag, Data(path[i][0], press, path[i][0] - path[i - 1][0]), false);
                 Engine.Frame();
             }
             Vector2 end = path[path.Count - 1][0];
             SetFingers(path[path.Count - 1], null, TouchPhase.Ended);
             Input.SetButton(0, false);
             Pointer(go, EventTriggerType.PointerUp, Data(end, press, Vector2.zero));
-            Pointer(go, EventTriggerType.EndDrag, Data(end, press, Vector2.zero));
+            Pointer(drag, EventTriggerType.EndDrag, Data(end, press, Vector2.zero), false);
             Input.Touches.Clear();
             Engine.Frame();
         }

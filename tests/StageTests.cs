@@ -35,7 +35,7 @@ namespace Tests
 
         /// <summary>Opens a stage as the map does. stage_01_01 and stage_02_01 start with a guide: its stop button
         /// ends it, or, while the guide's prefabs are still missing (a later issue), the call the guide ends with.</summary>
-        static void Open(Play play, string stage)
+        internal static void Open(Play play, string stage)
         {
             NetWorkControl.Instance.playerAccount ??= new NetWorkControl.HttpCreatRequest { mobile = "Visitor" };
             StageDataManager.Instance.SceneStage = stage;

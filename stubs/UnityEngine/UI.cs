@@ -159,10 +159,11 @@ namespace UnityEngine.EventSystems
 
         // Bubbles from target up the parents to the first active object with an enabled handler for the
         // event, calls every such handler on it in component order and returns that object (null if none).
-        public static GameObject Send(GameObject target, EventTriggerType type, PointerEventData data)
+        // bubble false: target only, as Unity's ExecuteEvents.Execute.
+        public static GameObject Send(GameObject target, EventTriggerType type, PointerEventData data, bool bubble = true)
         {
             if (target == null || !s_Handlers.TryGetValue(type, out var h)) return null;
-            for (var t = target.transform; t != null; t = t.parent)
+            for (var t = target.transform; t != null; t = bubble ? t.parent : null)
             {
                 var go = t.gameObject;
                 if (!go.activeInHierarchy) continue;
@@ -378,6 +379,7 @@ namespace UnityEngine.UI
 
         RectTransform m_HandleRect, m_FillRect;
         float m_MinValue, m_MaxValue = 1, m_Value;
+        Vector2 m_Offset;
         bool m_WholeNumbers;
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
@@ -434,13 +436,19 @@ namespace UnityEngine.UI
             if (area == null) return;
             RectTransformUtility.ScreenPointToLocalPointInRectangle(area, eventData.position, null, out Vector2 local);
             Rect r = area.rect;
-            if (r.width > 0) normalizedValue = Clamp01((local.x - r.x) / r.width);
+            if (r.width > 0) normalizedValue = Clamp01((local.x - m_Offset.x - r.x) / r.width);
         }
 
+        // As in Unity, a press on the handle keeps the pointer's offset from its centre (the handle does not
+        // move); a press elsewhere makes the handle jump to the pointer.
         public override void OnPointerDown(PointerEventData eventData)
         {
             base.OnPointerDown(eventData);
-            if (MayDrag()) UpdateDrag(eventData);
+            if (!MayDrag()) return;
+            m_Offset = Vector2.zero;
+            if (m_HandleRect != null && RectTransformUtility.RectangleContainsScreenPoint(m_HandleRect, eventData.position, null))
+                RectTransformUtility.ScreenPointToLocalPointInRectangle(m_HandleRect, eventData.position, null, out m_Offset);
+            else UpdateDrag(eventData);
         }
 
         public virtual void OnDrag(PointerEventData eventData)
