@@ -685,7 +685,8 @@ public class AngleUse : MonoBehaviour
             angleMask.transform.localEulerAngles = new Vector3(0f, 0f, leftAngle + 180f);
             Image m_image = angleMask.GetComponent<Image>();
             m_image.fillAmount = smallAngle / 360f;
-            m_image.color = GetComponent<Image>().color;
+            // The resting colour: this angle may still show its chosen highlight (alpha + 1).
+            m_image.color = color;
             // The new marker copies this angle's fillAmount, overriding the computed smallAngle,
             // so an opposite angle shows the same size as its source.
             m_image.fillAmount = GetComponent<Image>().fillAmount;
@@ -729,6 +730,8 @@ public class AngleUse : MonoBehaviour
 
     public bool IsAngleEdge(GameObject p1, GameObject p2)
     {
+        // An edge through the vertex does not face the angle (its zero direction would match any arm).
+        if (p1.transform == Points[1] || p2.transform == Points[1]) return false;
         Vector2 p1Dir = (p1.transform.localPosition - Points[1].localPosition);
         Vector2 p2Dir = (p2.transform.localPosition - Points[1].localPosition);
         Vector2 vertex1 = (Points[0].localPosition - Points[1].localPosition);

@@ -26,7 +26,7 @@ namespace Tests
             // Coming back to the start page keeps the one stageData and its services.
             UnityEngine.SceneManagement.SceneManager.LoadScene("Start");
             play.Do("wait 0.4");
-            Assert.Single(Engine.Roots().Where(g => g.name == "stageData"));
+            Assert.Single(Engine.Roots(), g => g.name == "stageData");
             Assert.Same(stageData, Play.Find("stageData"));
             var ys = new System.Collections.Generic.List<float>();
             for (int i = 0; i < 40; i++)
