@@ -84,10 +84,7 @@ namespace UnityEngine
         public Rect rect { get; }
         public Sprite(Rect rect) { this.rect = rect; }
     }
-    public sealed class Shader : Object
-    {
-        public static Shader Find(string name) { return Resources.Load<Shader>(name); }
-    }
+    public sealed class Shader : Object { }
     public class TextAsset : Object
     {
         public string text { get; }
@@ -112,10 +109,6 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) { props[name] = value; }
         public Color GetColor(string name) { return props.TryGetValue(name, out object v) ? (Color)v : Color.white; }
         public float GetFloat(string name) { return props.TryGetValue(name, out object v) ? (float)v : 0f; }
-        public Texture GetTexture(string name) { return props.TryGetValue(name, out object v) ? (Texture)v : null; }
-        public bool HasProperty(string name) { return props.ContainsKey(name); }
-        /// <summary>The properties set so far, for the host's display.</summary>
-        public IReadOnlyDictionary<string, object> Properties { get { return props; } }
     }
 
     public sealed class AudioClip : Object { public float length { get; internal set; } }
@@ -124,8 +117,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1f;
-        public bool playOnAwake;
         double endTime = -1;
         public bool isPlaying { get { return clip != null && (loop ? endTime >= 0 : Time.time < endTime - 1e-6); } }
         public void Play()
@@ -135,7 +126,6 @@ namespace UnityEngine
             Engine.Log("Sound: " + clip.name);
         }
         public void Stop() { endTime = -1; }
-        public void PlayOneShot(AudioClip c) { if (c != null) Engine.Log("Sound: " + c.name); }
     }
 
     public class Animator : Behaviour
@@ -147,7 +137,6 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        public bool orthographic = true;
         /// <summary>The enabled camera tagged MainCamera.</summary>
         public static Camera main
         {
@@ -159,15 +148,11 @@ namespace UnityEngine
         }
         /// <summary>World space is screen space in pixels for every camera of this stand-in.</summary>
         public Vector3 ScreenToWorldPoint(Vector3 position) { return new Vector3(position.x, position.y, position.z); }
-        public Vector3 WorldToScreenPoint(Vector3 position) { return new Vector3(position.x, position.y, 0); }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
     public sealed class Canvas : Behaviour
     {
         public Camera worldCamera;
-        public RenderMode renderMode;
-        public int sortingOrder;
     }
 
     public static class RectTransformUtility
@@ -190,7 +175,6 @@ namespace UnityEngine
     {
         public Material material;
         public bool receiveShadows;
-        public bool enabled = true;
     }
     public sealed class MeshRenderer : Renderer { }
     public sealed class TrailRenderer : Renderer
@@ -199,7 +183,6 @@ namespace UnityEngine
         /// <summary>Points the trail has passed and still shows.</summary>
         public List<Vector3> Positions = new List<Vector3>();
         public void Clear() { Positions.Clear(); }
-        public void AddPosition(Vector3 p) { Positions.Add(p); }
     }
     public sealed class Mesh : Object
     {
@@ -210,7 +193,7 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         Mesh m_Mesh;
-        public Mesh mesh { get { return m_Mesh ?? (m_Mesh = new Mesh()); } set { m_Mesh = value; } }
+        public Mesh mesh { get { return m_Mesh ?? (m_Mesh = new Mesh()); } }
     }
 
     public sealed class ParticleSystem : Component

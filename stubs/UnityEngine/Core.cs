@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -21,7 +20,6 @@ namespace UnityEngine
             set { if (this is Component c) c.gameObject.m_Name = value; else m_Name = value; }
         }
 
-        public int GetInstanceID() { return RuntimeHelpers_GetHash(this); }
         static int RuntimeHelpers_GetHash(object o) { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(o); }
 
         static bool IsNull(Object o) { return o is null || o.destroyed; }
@@ -47,7 +45,6 @@ namespace UnityEngine
             t.rotation = rotation;
             return o;
         }
-        public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, (Transform)null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -66,7 +63,6 @@ namespace UnityEngine
             if (obj == null) return;
             Engine.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { if (obj != null) Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -85,7 +81,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -98,7 +93,6 @@ namespace UnityEngine
 
         public Transform transform { get { return (Transform)components[0]; } }
         public GameObject gameObject { get { return this; } }
-        public Scene sceneRef { get { return new Scene(scene); } }
         public bool activeSelf { get { return m_Active; } }
         public bool activeInHierarchy
         {
@@ -148,13 +142,9 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return transform.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return transform.GetComponent(type); }
         public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return transform.GetComponentInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return transform.GetComponentInParent<T>(); }
         public T[] GetComponents<T>() { return transform.GetComponents<T>(); }
         public T[] GetComponentsInChildren<T>() { return transform.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return transform.GetComponentsInChildren<T>(includeInactive); }
 
         /// <summary>Finds an active object by name, or by a path of names below a root.</summary>
         public static GameObject Find(string name)
@@ -186,17 +176,11 @@ namespace UnityEngine
         internal GameObject m_GameObject;
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return m_GameObject.transform; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
         public T GetComponent<T>()
         {
             foreach (Component c in gameObject.components) if (c is T t && !c.destroyed) return t;
             return default(T);
-        }
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in gameObject.components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-            return null;
         }
         public T[] GetComponents<T>()
         {
@@ -239,13 +223,6 @@ namespace UnityEngine
         public bool enabled
         {
             get { return m_Enabled; }
-            set
-            {
-                if (m_Enabled == value) return;
-                m_Enabled = value;
-                if (this is MonoBehaviour mb && gameObject.IsLive && gameObject.activeInHierarchy && mb.awoken)
-                    Engine.Send(mb, value ? "OnEnable" : "OnDisable");
-            }
         }
         public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
     }
@@ -274,8 +251,6 @@ namespace UnityEngine
             coroutines.Clear();
         }
         public void Invoke(string methodName, float time) { Engine.Invokes.Add(new Engine.Timed(this, methodName, Time.time + time)); }
-        public void CancelInvoke() { Engine.Invokes.RemoveAll(i => i.target == this); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component, IEnumerable
@@ -335,8 +310,6 @@ namespace UnityEngine
         }
 
         public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
-        public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
-        public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == m_Parent) return;
@@ -383,7 +356,6 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
     }
 
@@ -404,7 +376,6 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
 
     /// <summary>Copies a GameObject hierarchy as Unity's serialization would.</summary>
     static class Cloner
@@ -469,7 +440,7 @@ namespace UnityEngine
 
         static bool Serialized(FieldInfo f)
         {
-            if (f.IsNotSerialized || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
+            if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
             if (f.DeclaringType.Assembly == Own) return !f.Name.Equals("coroutines") && f.DeclaringType != typeof(Behaviour) && f.DeclaringType != typeof(MonoBehaviour);
             if (f.IsPublic || f.IsDefined(typeof(SerializeField))) return SerializableType(f.FieldType);
             return false;
@@ -482,7 +453,7 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (t.Assembly == Own) return !typeof(Delegate).IsAssignableFrom(t);
             if (t.IsGenericType) return false;
-            return t.IsSerializable || (t.IsValueType && t.Namespace == null);
+            return (t.Attributes & TypeAttributes.Serializable) != 0 || (t.IsValueType && t.Namespace == null);
         }
 
         static object CopyValue(object v, Dictionary<Object, Object> map, object fallback)
@@ -508,7 +479,7 @@ namespace UnityEngine
             for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
                 foreach (FieldInfo f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || typeof(Delegate).IsAssignableFrom(f.FieldType))
+                    if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || typeof(Delegate).IsAssignableFrom(f.FieldType))
                     {
                         if (!t.IsValueType) f.SetValue(n, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
                         continue;

@@ -15,7 +15,6 @@ namespace UnityEngine
     internal class SceneData
     {
         public string name;
-        public int handle;
         public bool loaded;
     }
 
@@ -31,7 +30,7 @@ namespace UnityEngine
         internal static List<GameObject> AllObjects = new List<GameObject>();
         internal static List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
         internal static List<SceneData> Scenes = new List<SceneData>();
-        internal static SceneData DontDestroyScene = new SceneData { name = "DontDestroyOnLoad", handle = -1, loaded = true };
+        internal static SceneData DontDestroyScene = new SceneData { name = "DontDestroyOnLoad", loaded = true };
         internal static SceneData ActiveSceneData;
         static SceneData target;
         static bool targetSet;
@@ -48,7 +47,6 @@ namespace UnityEngine
         internal static List<Timed> Invokes = new List<Timed>();
         static List<(Object obj, double time)> destroyQueue = new List<(Object, double)>();
         static List<Action> pendingLoads = new List<Action>();
-        static int nextHandle = 1;
         internal static int frame;
 
         internal class Timed
@@ -57,8 +55,6 @@ namespace UnityEngine
             public Timed(MonoBehaviour t, string m, double at) { target = t; method = m; time = at; }
         }
 
-        public static int FrameCount { get { return frame; } }
-
         /// <summary>Destroys everything, as the engine does when it quits, and clears all state.</summary>
         public static void Reset()
         {
@@ -66,7 +62,7 @@ namespace UnityEngine
             AllObjects.Clear(); Behaviours.Clear(); Scenes.Clear(); Prefabs.Clear(); Invokes.Clear();
             destroyQueue.Clear(); pendingLoads.Clear();
             ActiveSceneData = null; target = null; targetSet = false;
-            DontDestroyScene = new SceneData { name = "DontDestroyOnLoad", handle = -1, loaded = true };
+            DontDestroyScene = new SceneData { name = "DontDestroyOnLoad", loaded = true };
             Time.Reset();
             Input.Reset();
             SceneManager.sceneLoaded = null;
@@ -188,7 +184,7 @@ namespace UnityEngine
         // ---- scenes ----
         internal static SceneData NewScene(string name)
         {
-            SceneData s = new SceneData { name = name, handle = nextHandle++, loaded = false };
+            SceneData s = new SceneData { name = name, loaded = false };
             return s;
         }
 
@@ -251,7 +247,6 @@ namespace UnityEngine
                 destroyQueue.Remove(d);
                 DestroyNow(d.obj);
             }
-            Input.EndFrame();
             frame++;
         }
 
@@ -373,7 +368,6 @@ namespace UnityEngine
         bool m_Allow = true;
         internal Action onAllow;
         public bool isDone { get { return m_Done; } }
-        public float progress { get { return m_Done ? 1f : 0.9f; } }
         public bool allowSceneActivation
         {
             get { return m_Allow; }
@@ -387,11 +381,7 @@ namespace UnityEngine
         static float step = 0.02f;
         public static float time { get { return (float)t; } }
         public static float deltaTime { get { return step; } }
-        public static float fixedDeltaTime { get { return step; } set { step = value; } }
-        public static float unscaledTime { get { return (float)t; } }
-        public static float realtimeSinceStartup { get { return (float)t; } }
-        public static float timeScale = 1f;
-        public static int frameCount { get { return Engine.frame; } }
+        public static float fixedDeltaTime { get { return step; } }
         internal static void Advance() { t += step; }
         internal static void Reset() { t = 0; step = 0.02f; }
     }
@@ -411,20 +401,13 @@ namespace UnityEngine
         public static Vector3 mousePosition;
         public static List<Touch> Touches = new List<Touch>();
         public static bool[] Buttons = new bool[3];
-        static bool[] down = new bool[3], up = new bool[3];
         public static int touchCount { get { return Touches.Count; } }
         public static Touch GetTouch(int index) { return Touches[index]; }
-        public static bool GetMouseButton(int b) { return Buttons[b]; }
-        public static bool GetMouseButtonDown(int b) { return down[b]; }
-        public static bool GetMouseButtonUp(int b) { return up[b]; }
         public static void SetButton(int b, bool pressed)
         {
-            if (pressed && !Buttons[b]) down[b] = true;
-            if (!pressed && Buttons[b]) up[b] = true;
             Buttons[b] = pressed;
         }
-        internal static void EndFrame() { down = new bool[3]; up = new bool[3]; }
-        internal static void Reset() { mousePosition = Vector3.zero; Touches.Clear(); Buttons = new bool[3]; EndFrame(); }
+        internal static void Reset() { mousePosition = Vector3.zero; Touches.Clear(); Buttons = new bool[3]; }
     }
 
     public static class Screen
@@ -454,7 +437,6 @@ namespace UnityEngine
         }
         public static int targetFrameRate { get; set; }
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-        public static string persistentDataPath { get { return Path.GetDirectoryName(PlayerPrefs.FilePath); } }
         public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
         public static void Quit() { Debug.Log("Application.Quit"); OnQuit?.Invoke(); }
     }
@@ -462,7 +444,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Engine.Log(message == null ? "Null" : message.ToString()); }
-        public static void LogWarning(object message) { Engine.Log("Warning: " + message); }
         public static void LogError(object message) { Engine.Log("Error: " + message); }
         public static void LogException(Exception exception)
         {
@@ -489,8 +470,6 @@ namespace UnityEngine
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return values.TryGetValue(key, out string v) ? v : defaultValue; }
         public static void SetString(string key, string value) { values[key] = value; Save(); }
-        public static void DeleteKey(string key) { values.Remove(key); Save(); }
-        public static void DeleteAll() { values.Clear(); Save(); }
         public static void Save() { File.WriteAllText(FilePath, Newtonsoft.Json.JsonConvert.SerializeObject(values)); }
     }
 
@@ -524,7 +503,6 @@ namespace UnityEngine
         public WWW(string url) : this(url, null, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             task = System.Threading.Tasks.Task.Run(() => Fetch(url, postData, headers));
         }
         static async System.Threading.Tasks.Task<(string, string)> Fetch(string url, byte[] body, Dictionary<string, string> headers)
@@ -552,7 +530,6 @@ namespace UnityEngine
             }
             catch (Exception e) { return (null, e.InnerException?.Message ?? e.Message); }
         }
-        public string url { get; }
         public bool isDone { get { return task.IsCompleted; } }
         public override bool keepWaiting
         {
@@ -578,33 +555,16 @@ namespace UnityEngine.SceneManagement
         internal SceneData data;
         internal Scene(SceneData d) { data = d; }
         public string name { get { return data?.name; } }
-        public bool isLoaded { get { return data != null && data.loaded; } }
-        public int handle { get { return data?.handle ?? 0; } }
-        public bool IsValid() { return data != null; }
-        public GameObject[] GetRootGameObjects()
-        {
-            SceneData d = data;
-            return Engine.AllObjects.Where(g => g.scene == d && g.transform.parent == null && g.IsLive).ToArray();
-        }
-        public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
-        public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
-        public override bool Equals(object o) { return o is Scene s && s.data == data; }
-        public override int GetHashCode() { return handle; }
     }
 
     public static class SceneManager
     {
         public static UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCount { get { return Engine.Scenes.Count; } }
 
         /// <summary>As in Unity, the load happens at the start of the next frame.</summary>
         public static void LoadScene(string sceneName)
         {
             Engine.QueueLoad(() => Engine.BuildScene(Engine.NewScene(sceneName), true));
-        }
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            Engine.QueueLoad(() => Engine.BuildScene(Engine.NewScene(sceneName), mode == LoadSceneMode.Single));
         }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
@@ -622,6 +582,5 @@ namespace UnityEngine.SceneManagement
         }
         public static Scene GetActiveScene() { return new Scene(Engine.ActiveSceneData); }
         public static Scene GetSceneByName(string name) { return new Scene(Engine.Scenes.FirstOrDefault(s => s.name == name)); }
-        public static bool SetActiveScene(Scene scene) { if (!scene.isLoaded) return false; Engine.ActiveSceneData = scene.data; return true; }
     }
 }

@@ -29,11 +29,8 @@ namespace UnityEngine.Events
 
         public void AddPersistentListener(Object target, string methodName) =>
             m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
-        public int GetPersistentEventCount() => m_PersistentCalls.Count;
-        public void RemoveAllListeners() => m_Calls?.Clear();
 
         protected void AddCall(Delegate d) { if (d != null) (m_Calls ??= new List<Delegate>()).Add(d); }
-        protected void RemoveCall(Delegate d) => m_Calls?.RemoveAll(x => x.Equals(d));
 
         // Persistent calls first, then runtime listeners (a snapshot); calls on destroyed objects are skipped.
         protected void Run(object arg, int argCount, Action<Delegate> call)
@@ -58,14 +55,12 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => AddCall(call);
-        public void RemoveListener(UnityAction call) => RemoveCall(call);
         public void Invoke() => Run(null, 0, d => ((UnityAction)d)());
     }
 
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
         public void Invoke(T0 arg0) => Run(arg0, 1, d => ((UnityAction<T0>)d)(arg0));
     }
 }
@@ -74,11 +69,7 @@ namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour
     {
-        protected virtual void Awake() { }
-        protected virtual void OnEnable() { }
         protected virtual void Start() { }
-        protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
         public virtual bool IsActive() => isActiveAndEnabled;
     }
 
@@ -89,7 +80,6 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public int pointerId { get; set; }
         public int clickCount { get; set; }
     }
 
@@ -119,7 +109,7 @@ namespace UnityEngine.EventSystems
         }
 
         List<Entry> m_Delegates = new List<Entry>();
-        public List<Entry> triggers { get => m_Delegates ??= new List<Entry>(); set => m_Delegates = value; }
+        public List<Entry> triggers { get => m_Delegates ??= new List<Entry>(); }
 
         // Scene wiring: a persistent call to target.methodName for the given event type.
         public void Add(EventTriggerType type, Object target, string methodName)
@@ -201,17 +191,8 @@ namespace UnityEngine.UI
 
         public int currentVertCount => m_Verts.Count;
         public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = m_Verts[i];
-        public void SetUIVertex(UIVertex vertex, int i) => m_Verts[i] = vertex;
         public void AddVert(UIVertex v) => m_Verts.Add(v);
         public void AddTriangle(int idx0, int idx1, int idx2) { m_Indices.Add(idx0); m_Indices.Add(idx1); m_Indices.Add(idx2); }
-
-        public void AddUIVertexQuad(UIVertex[] verts)
-        {
-            int s = currentVertCount;
-            for (int i = 0; i < 4; i++) AddVert(verts[i]);
-            AddTriangle(s, s + 1, s + 2);
-            AddTriangle(s + 2, s + 3, s);
-        }
 
         public void AddUIVertexStream(List<UIVertex> verts, List<int> indices)
         {
@@ -323,7 +304,7 @@ namespace UnityEngine.UI
     {
         public class ButtonClickedEvent : UnityEvent { }
         ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+        public ButtonClickedEvent onClick { get => m_OnClick; }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
@@ -377,17 +358,16 @@ namespace UnityEngine.UI
     {
         public class SliderEvent : UnityEvent<float> { }
 
-        RectTransform m_HandleRect, m_FillRect;
+        RectTransform m_HandleRect;
         float m_MinValue, m_MaxValue = 1, m_Value;
         Vector2 m_Offset;
         bool m_WholeNumbers;
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
         public RectTransform handleRect { get => m_HandleRect; set { if (m_HandleRect == value) return; m_HandleRect = value; UpdateVisuals(); } }
-        public RectTransform fillRect { get => m_FillRect; set { if (m_FillRect == value) return; m_FillRect = value; UpdateVisuals(); } }
-        public float minValue { get => m_MinValue; set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value); UpdateVisuals(); } }
-        public float maxValue { get => m_MaxValue; set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value); UpdateVisuals(); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value); UpdateVisuals(); } }
+        public float minValue { get => m_MinValue; }
+        public float maxValue { get => m_MaxValue; }
+        public bool wholeNumbers { get => m_WholeNumbers; }
         public float value { get => wholeNumbers ? MathF.Round(m_Value) : m_Value; set => Set(value); }
 
         public float normalizedValue
@@ -408,7 +388,7 @@ namespace UnityEngine.UI
             onValueChanged.Invoke(v);
         }
 
-        // Handle centred on the value along its parent's width; fill stretched from the parent's left edge.
+        // Handle centred on the value along its parent's width.
         void UpdateVisuals()
         {
             float n = normalizedValue;
@@ -417,14 +397,6 @@ namespace UnityEngine.UI
                 Rect r = hp.rect;
                 var p = m_HandleRect.localPosition;
                 m_HandleRect.localPosition = new Vector3(r.x + n * r.width, p.y, p.z);
-            }
-            if (m_FillRect != null && m_FillRect.parent is RectTransform fp)
-            {
-                Rect r = fp.rect;
-                float w = n * r.width;
-                var p = m_FillRect.localPosition;
-                m_FillRect.sizeDelta = new Vector2(w, m_FillRect.sizeDelta.y);
-                m_FillRect.localPosition = new Vector3(r.x + w * m_FillRect.pivot.x, p.y, p.z);
             }
         }
 
