@@ -29,10 +29,8 @@ namespace Tests
             {
                 using Play play = new Play();
                 Assert.Equal(12, StageDataManager.Instance.Age);
-                NetWorkControl.Instance.playerAccount ??= new NetWorkControl.HttpCreatRequest { mobile = "Visitor" };
-                StageDataManager.Instance.SceneStage = "stage_01_01";
-                SceneManager.LoadScene("Stage");
-                play.Do("wait 1");
+                StageTests.Open(play, "stage_01_01");
+                play.Do("wait 0.5");
                 test(play);
                 Assert.DoesNotContain("Exception", play.Log);
             }

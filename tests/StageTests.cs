@@ -33,8 +33,7 @@ namespace Tests
         static string Icon(GraphUse g) => g.GetComponentInChildren<GraphIcon>().GetComponent<Image>().sprite.name;
         static MissionElementUse Mission(string name) => F(name).GetComponent<MissionElementUse>();
 
-        /// <summary>Opens a stage as the map does. stage_01_01 and stage_02_01 start with a guide: its stop button
-        /// ends it, or, while the guide's prefabs are still missing (a later issue), the call the guide ends with.</summary>
+        /// <summary>Opens a stage as the map does; a guide on its first visit (stage_01_01, stage_02_01) is stopped.</summary>
         internal static void Open(Play play, string stage)
         {
             NetWorkControl.Instance.playerAccount ??= new NetWorkControl.HttpCreatRequest { mobile = "Visitor" };
@@ -42,7 +41,6 @@ namespace Tests
             SceneManager.LoadScene("Stage");
             play.Do("wait 0.5");
             if (F("stop") != null) play.Do("click stop");
-            else UsualPanelUse.Instance.GuideEnd();
         }
 
         [Fact]
