@@ -82,7 +82,7 @@ namespace Host
                             if (go == null) return Say("no object named '" + w[1] + "'");
                             Show(go.transform, 0);
                         }
-                        else foreach (GameObject root in Roots()) Show(root.transform, 0);
+                        else foreach (GameObject root in Engine.Roots()) Show(root.transform, 0);
                         return true;
                     case "quit":
                         Close();
@@ -110,14 +110,13 @@ namespace Host
             return false;
         }
 
-        static IEnumerable<GameObject> Roots() { return Engine.Roots(); }
 
         /// <summary>The active object with that name, or that ends with that path; the last drawn wins.</summary>
         public static GameObject Find(string name)
         {
             string[] parts = name.Split('/');
             GameObject found = null;
-            foreach (GameObject root in Roots()) Walk(root.transform, t =>
+            foreach (GameObject root in Engine.Roots()) Walk(root.transform, t =>
             {
                 Transform x = t;
                 for (int i = parts.Length - 1; i >= 0; i--, x = x.parent)
@@ -160,15 +159,6 @@ namespace Host
             catch (Exception e) { Debug.LogException(e); return null; }
         }
 
-        /// <summary>The first active object from go up its parents with an enabled T handler.</summary>
-        static GameObject Handler<T>(GameObject go)
-        {
-            for (Transform t = go.transform; t != null; t = t.parent)
-                if (t.gameObject.activeInHierarchy && t.GetComponents<Component>().Any(c => c is T && (!(c is Behaviour b) || b.isActiveAndEnabled)))
-                    return t.gameObject;
-            return null;
-        }
-
         bool Tap(string[] w, bool atCentre)
         {
             GameObject go = Need(w, atCentre ? 2 : 3);
@@ -178,13 +168,11 @@ namespace Host
             Input.Touches.Clear();
             if (points.Count > 1)
                 for (int i = 0; i < points.Count; i++) Input.Touches.Add(new Touch { fingerId = i, position = points[i], phase = TouchPhase.Began });
-            Input.SetButton(0, true);
             // As in Unity, the click goes only to the object that took the press (or, if none did, the click handler).
-            GameObject pressed = Pointer(go, EventTriggerType.PointerDown, Data(points[0], points[0], Vector2.zero)) ?? Handler<IPointerClickHandler>(go);
+            GameObject pressed = Pointer(go, EventTriggerType.PointerDown, Data(points[0], points[0], Vector2.zero)) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
             Engine.Frame();
-            Input.SetButton(0, false);
             Pointer(go, EventTriggerType.PointerUp, Data(points[0], points[0], Vector2.zero));
-            if (pressed != null && pressed == Handler<IPointerClickHandler>(go)) Pointer(go, EventTriggerType.PointerClick, Data(points[0], points[0], Vector2.zero));
+            if (pressed != null && pressed == ExecuteEvents.GetEventHandler<IPointerClickHandler>(go)) Pointer(go, EventTriggerType.PointerClick, Data(points[0], points[0], Vector2.zero));
             Input.Touches.Clear();
             Engine.Frame();
             return true;
@@ -224,9 +212,8 @@ namespace Host
             Vector2 press = path[0][0];
             // As in Unity, the drag events go to the first object that takes Drag, and no further: a slider
             // takes Drag but not BeginDrag/EndDrag, so those reach no one.
-            GameObject drag = Handler<IDragHandler>(go);
+            GameObject drag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
             SetFingers(path[0], null, TouchPhase.Began);
-            Input.SetButton(0, true);
             Pointer(go, EventTriggerType.PointerDown, Data(press, press, Vector2.zero));
             Pointer(drag, EventTriggerType.InitializePotentialDrag, Data(press, press, Vector2.zero), false);
             Engine.Frame();
@@ -239,7 +226,6 @@ namespace Host
             }
             Vector2 end = path[path.Count - 1][0];
             SetFingers(path[path.Count - 1], null, TouchPhase.Ended);
-            Input.SetButton(0, false);
             Pointer(go, EventTriggerType.PointerUp, Data(end, press, Vector2.zero));
             Pointer(drag, EventTriggerType.EndDrag, Data(end, press, Vector2.zero), false);
             Input.Touches.Clear();

@@ -180,9 +180,8 @@ namespace UnityEngine
     public sealed class TrailRenderer : Renderer
     {
         public float time = 5f;
-        /// <summary>Points the trail has passed and still shows.</summary>
-        public List<Vector3> Positions = new List<Vector3>();
-        public void Clear() { Positions.Clear(); }
+        /// <summary>Nothing is drawn, so there are no trail points to clear.</summary>
+        public void Clear() { }
     }
     public sealed class Mesh : Object
     {

@@ -395,19 +395,14 @@ namespace UnityEngine
     }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
-    /// <summary>Input as the host feeds it: the mouse position, buttons and touches of this frame.</summary>
+    /// <summary>Input as the host feeds it: the mouse position and touches of this frame.</summary>
     public static class Input
     {
         public static Vector3 mousePosition;
         public static List<Touch> Touches = new List<Touch>();
-        public static bool[] Buttons = new bool[3];
         public static int touchCount { get { return Touches.Count; } }
         public static Touch GetTouch(int index) { return Touches[index]; }
-        public static void SetButton(int b, bool pressed)
-        {
-            Buttons[b] = pressed;
-        }
-        internal static void Reset() { mousePosition = Vector3.zero; Touches.Clear(); Buttons = new bool[3]; }
+        internal static void Reset() { mousePosition = Vector3.zero; Touches.Clear(); }
     }
 
     public static class Screen

@@ -147,23 +147,30 @@ namespace UnityEngine.EventSystems
             [EventTriggerType.EndDrag] = (typeof(IEndDragHandler), (h, d) => ((IEndDragHandler)h).OnEndDrag(d)),
         };
 
+        static List<Component> Handlers(GameObject go, Type type) =>
+            go.GetComponents<Component>().Where(c => type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.isActiveAndEnabled)).ToList();
+
+        static GameObject GetEventHandler(GameObject root, Type type)
+        {
+            for (var t = root.transform; t != null; t = t.parent)
+                if (t.gameObject.activeInHierarchy && Handlers(t.gameObject, type).Count > 0) return t.gameObject;
+            return null;
+        }
+
+        // The first active object from root up its parents with an enabled T handler (null if none).
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler => GetEventHandler(root, typeof(T));
+
         // Bubbles from target up the parents to the first active object with an enabled handler for the
         // event, calls every such handler on it in component order and returns that object (null if none).
         // bubble false: target only, as Unity's ExecuteEvents.Execute.
         public static GameObject Send(GameObject target, EventTriggerType type, PointerEventData data, bool bubble = true)
         {
             if (target == null || !s_Handlers.TryGetValue(type, out var h)) return null;
-            for (var t = target.transform; t != null; t = bubble ? t.parent : null)
-            {
-                var go = t.gameObject;
-                if (!go.activeInHierarchy) continue;
-                var list = go.GetComponents<Component>()
-                    .Where(c => h.Item1.IsInstanceOfType(c) && (!(c is Behaviour b) || b.isActiveAndEnabled)).ToList();
-                if (list.Count == 0) continue;
-                foreach (var c in list) h.Item2(c, data);
-                return go;
-            }
-            return null;
+            var go = bubble ? GetEventHandler(target, h.Item1) : target;
+            if (go == null || !go.activeInHierarchy) return null;
+            var list = Handlers(go, h.Item1);
+            foreach (var c in list) h.Item2(c, data);
+            return list.Count > 0 ? go : null;
         }
     }
 }
