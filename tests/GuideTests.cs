@@ -2,6 +2,7 @@
 // The guide stages and their kinds: host/GuidePrefabs.cs. Screen points: see tests/StageTests.cs.
 using System;
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -38,6 +39,8 @@ namespace Tests
                 Assert.Equal("试试看！", F("guideEndTip(Clone)").GetComponent<Text>().text);
                 Assert.Null(F("stop"));
                 Assert.Null(Guide);
+                Assert.All(F("Panel").GetComponentsInChildren<LineButtonUse>().Select(b => b.GetComponent<Image>()).Concat(
+                    F("Panel").GetComponentsInChildren<AngleUse>().Select(a => a.GetComponent<Image>())), i => Assert.NotEqual(0, i.color.a));   // edges and angles keep their stage colours
                 play.Do("wait 2");
                 icons = Icons;
                 play.Do(trace);

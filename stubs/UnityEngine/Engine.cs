@@ -218,7 +218,8 @@ namespace UnityEngine
         internal static void QueueLoad(Action a) { pendingLoads.Add(a); }
 
         // ---- frames ----
-        /// <summary>Runs one frame: one fixed step, then Update, coroutines, end of frame.</summary>
+        /// <summary>Runs one frame: one fixed step, then Update, coroutines, end of frame. As in Unity, what is created
+        /// during the frame gets Start before the frame's end.</summary>
         public static void Frame()
         {
             foreach (Action a in pendingLoads.ToList()) { pendingLoads.Remove(a); a(); }
@@ -241,6 +242,7 @@ namespace UnityEngine
                     catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
                 }
             }
+            RunStarts();
             Resume(Coroutine.Wait.EndOfFrame);
             foreach (var d in destroyQueue.Where(d => d.time <= Time.time + 1e-6).ToList())
             {
