@@ -1,5 +1,5 @@
 // Parallel lines on stage_02_01 (jobs G11, G12), then ParallelAttributeUse's branches. Screen = panel-local + (960,540):
-// line0 [A,B,E] y=-200 is crossed by line2 [A,D], line3 [B,C], line4 [E,G] (all parallel); angle0 ABC at B and
+// line0 [A,E,B] y=-200 is crossed by line2 [A,D], line3 [B,C], line4 [E,G] (all parallel); angle0 ABC at B and
 // angle1 BEG at E are corresponding angles. Flags: line2_0/line3_0 group p2, line2_1/line4_0 group p3.
 using System.Linq;
 using UnityEngine;
@@ -27,7 +27,7 @@ namespace Tests
         public void G11_SlidingAnAngleAlongACrossingLineOntoItsMatchMakesTheParallelFlags()
         {
             using Play play = Stage();
-            play.Do(TapLine0);
+            play.Do("tap Panel 1110,340");                                      // between B and E: all the drawn line answers
             Assert.Equal(25, Width("line0"));
             Assert.Equal(1.4f, Play.Find("line0").GetComponent<Image>().material.GetFloat("_Strength"));
             play.Do(FromAngle0 + "1100,390 1310,390");
@@ -64,7 +64,7 @@ namespace Tests
         public void NoLineWithoutAnAngleOnIt_OrFromAnAngleOffIt_OrWhereTheAnglesDoNotMatch()
         {
             using Play play = Stage();
-            // line1 [D,C,G] has no angle on it: not highlighted, and angle0 then only starts a trace.
+            // line1 [D,G,C] has no angle on it: not highlighted, and angle0 then only starts a trace.
             play.Do("tap Panel 810,690\n" + FromAngle0 + "1310,390");
             Assert.Equal(20, Width("line1"));
             // line3 [B,C] holds angle0 but not angle1: a drag from angle1 lets line3 go.
