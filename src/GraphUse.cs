@@ -353,7 +353,7 @@ public class GraphUse : MonoBehaviour
                 }
                 else if (angleUse.MyType == chooseAngleUse.MyType)
                 {
-                    // Angles of type 无 match each other without any group check, so any set of
+                    // Right angles match each other without any group check, so any set of
                     // them can be chosen together.
                     if (angleUse.MyType == AngleUse.AngleType.Right)
                     {
