@@ -255,7 +255,7 @@ public class NetWorkControl : MonoBehaviour
                 Dictionary<string, string> MD5KEY = new Dictionary<string, string>();
                 MD5KEY.Add("MD5", Encrypt(ho.message));
               
-                WWW www;
+                WWW www = null;
                 switch (ho.type)
                 {
                     case HttpType.register:
@@ -263,8 +263,8 @@ public class NetWorkControl : MonoBehaviour
                         yield return www;
                         if (www.error == null)
                         {
-                            HttpUsualRecive hur = JsonMapper.ToObject<HttpUsualRecive>(www.text);
-                            if (HTTPStatusCode.CheckStatusCode(hur.status_code))
+                            HttpUsualRecive hur = ParseRecive(www.text);
+                            if (hur != null && HTTPStatusCode.CheckStatusCode(hur.status_code))
                             {
                                 if (ho.callback != null)
                                 {
@@ -283,8 +283,8 @@ public class NetWorkControl : MonoBehaviour
                         if (www.error == null)
                         {
 
-                            HttpUsualRecive hur = JsonMapper.ToObject<HttpUsualRecive>(www.text);
-                            if (HTTPStatusCode.CheckStatusCode(hur.status_code))
+                            HttpUsualRecive hur = ParseRecive(www.text);
+                            if (hur != null && HTTPStatusCode.CheckStatusCode(hur.status_code))
                             {
                                 TOKEN = hur.token;
                                 if (ho.callback != null)
@@ -303,8 +303,8 @@ public class NetWorkControl : MonoBehaviour
                         yield return www;
                         if (www.error == null)
                         {
-                            HttpUsualRecive hur = JsonMapper.ToObject<HttpUsualRecive>(www.text);
-                            if (HTTPStatusCode.CheckStatusCode(hur.status_code))
+                            HttpUsualRecive hur = ParseRecive(www.text);
+                            if (hur != null && HTTPStatusCode.CheckStatusCode(hur.status_code))
                             {
                                 if (ho.callback != null)
                                 {
@@ -322,8 +322,8 @@ public class NetWorkControl : MonoBehaviour
                         yield return www;
                         if (www.error == null)
                         {
-                            HttpUsualRecive hur = JsonMapper.ToObject<HttpUsualRecive>(www.text);
-                            if (HTTPStatusCode.CheckStatusCode(hur.status_code))
+                            HttpUsualRecive hur = ParseRecive(www.text);
+                            if (hur != null && HTTPStatusCode.CheckStatusCode(hur.status_code))
                             {
                                 if (ho.callback != null)
                                 {
@@ -343,8 +343,8 @@ public class NetWorkControl : MonoBehaviour
                         yield return www;
                         if (www.error == null)
                         {
-                            HttpUsualRecive hur = JsonMapper.ToObject<HttpUsualRecive>(www.text);
-                            HTTPStatusCode.CheckStatusCode(hur.status_code);
+                            HttpUsualRecive hur = ParseRecive(www.text);
+                            if (hur != null) HTTPStatusCode.CheckStatusCode(hur.status_code);
                         }
                         else
                         {
@@ -356,11 +356,11 @@ public class NetWorkControl : MonoBehaviour
                         yield return www;
                         if (www.error == null)
                         {
-                            HttpUsualRecive hur = JsonMapper.ToObject<HttpUsualRecive>(www.text);
+                            HttpUsualRecive hur = ParseRecive(www.text);
                             // A version reply of "1" raises no callback; any other message calls
                             // cb with an empty string. Transport errors are not logged here and
                             // the callback is not raised.
-                            if (hur.message != "1")
+                            if (hur != null && hur.message != "1")
                             {
                                 if (ho.callback != null)
                                 {
@@ -374,8 +374,8 @@ public class NetWorkControl : MonoBehaviour
                         yield return www;
                         if (www.error == null)
                         {
-                            HttpUsualRecive hur = JsonMapper.ToObject<HttpUsualRecive>(www.text);
-                            if (HTTPStatusCode.CheckStatusCode(hur.status_code))
+                            HttpUsualRecive hur = ParseRecive(www.text);
+                            if (hur != null && HTTPStatusCode.CheckStatusCode(hur.status_code))
                             {
                                 if (ho.callback != null)
                                 {
@@ -391,9 +391,26 @@ public class NetWorkControl : MonoBehaviour
                 }
                 // Reached after every handled type; a request type not in the switch still
                 // releases the queue.
+                if (www != null) www.Dispose();
                 waiting = true;
             }
             yield return new WaitForFixedUpdate();
+        }
+    }
+    /// <summary>
+    /// A reply body that is not JSON (such as an error page) is logged like a transport error and
+    /// gives null, so the send loop goes on with the next request.
+    /// </summary>
+    private static HttpUsualRecive ParseRecive(string text)
+    {
+        try
+        {
+            return JsonMapper.ToObject<HttpUsualRecive>(text);
+        }
+        catch (JsonException e)
+        {
+            Debug.LogError(e.Message);
+            return null;
         }
     }
     private bool waiting = true;

@@ -110,11 +110,17 @@ public class StageDataManager : MonoBehaviour
     {
 
         string filePath = Path.Combine(Application.streamingAssetsPath, _age + "/mission.csv");
+        // WWW reads a local file only as a file:// URL; Android's streaming assets path is one already.
+        if (!filePath.Contains("://")) filePath = "file://" + filePath;
         WWW www = new WWW(filePath);
         yield return www;
         if (string.IsNullOrEmpty(www.error))
         {
             ReadExcel(www.text);            
+        }
+        else
+        {
+            Debug.LogError(www.error);
         }
 
     }

@@ -55,11 +55,17 @@ public class StageManager : MonoBehaviour
     {
         string path = Path.Combine(Application.streamingAssetsPath, StageDataManager.Instance.Age.ToString());
         path = Path.Combine(path, StageDataManager.Instance.SceneStage + ".json");
+        // WWW reads a local file only as a file:// URL; Android's streaming assets path is one already.
+        if (!path.Contains("://")) path = "file://" + path;
         WWW www = new WWW(path);
         yield return www;
         if (string.IsNullOrEmpty(www.error))
         { 
             LoadStage(www.text);
+        }
+        else
+        {
+            Debug.LogError(www.error);
         }
     }
 

@@ -232,7 +232,7 @@ public class RegisterUse : MonoBehaviour
             return;
         }
 
-        if (string.IsNullOrEmpty(ConfirmPasswordInput.text))
+        if (string.IsNullOrEmpty(ConfirmPasswordInput.text) || ConfirmPasswordInput.text != password)
         {
             ConfirmPasswordTip.SetActive(true);
             return;

@@ -1,7 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Host;
 using UnityEngine;
 using UnityEngine.UI;
@@ -182,6 +186,38 @@ namespace Tests
             Assert.Equal("手机号错误，请确认您的手机号。", Tip());
         }
 
+        [Fact]
+        public void ErrorPage_AReplyThatIsNotJsonIsLoggedAndTheRequestsAfterItStillGoOut()
+        {
+            using Play play = new Play(start: false);
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            using HttpListener page = new HttpListener();   // answers every request with an error page
+            page.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            page.Start();
+            var asked = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            Task.Run(async () =>
+            {
+                byte[] html = Encoding.UTF8.GetBytes("<html><body>Bad gateway</body></html>");
+                while (true)
+                {
+                    HttpListenerContext c = await page.GetContextAsync();
+                    asked.Enqueue(c.Request.Url.AbsolutePath);
+                    c.Response.ContentType = "text/html";
+                    c.Response.OutputStream.Write(html);
+                    c.Response.Close();
+                }
+            });
+            Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
+            play.Session.Start();   // the version check
+            play.Do("click Setup\nclick VisitorLoginButton\nwait 0.5");
+            Assert.Equal(new[] { "/api/game/version-check", "/api/game/login" }, asked);
+            Assert.Contains("Error: Invalid character '<'", play.Log);
+            Assert.False(Shown("CheckVersion(Clone)"));
+        }
+
         [Theory]
         [InlineData("13000000000", true), InlineData("19912345678", true), InlineData("17012345678", true)]
         [InlineData("12012345678", false), InlineData("1301234567", false), InlineData("130123456789", false)]
@@ -209,7 +245,7 @@ namespace Tests
             Assert.True(Shown("PasswordTip"));
             play.Do("type PasswordInput secret1\nclick RegisterButton");
             Assert.True(Shown("ConfirmPasswordTip"));
-            play.Do("type ConfirmPasswordInput secret2");
+            play.Do("type ConfirmPasswordInput secret2\nclick RegisterButton\nwait 0.3");   // differs from the password
             Assert.True(Shown("ConfirmPasswordTip"));
             play.Do("type ConfirmPasswordInput secret1\nwait 0.3");
             Assert.False(Shown("ConfirmPasswordTip"));

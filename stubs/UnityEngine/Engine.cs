@@ -508,7 +508,9 @@ namespace UnityEngine
             {
                 if (!url.StartsWith("http://") && !url.StartsWith("https://"))
                 {
-                    string path = url.StartsWith("file://") ? url.Substring(7) : url;
+                    // As in Unity, a local file is read only through a file:// URL; a bare path is no URL.
+                    if (!url.StartsWith("file://")) return (null, "<url> malformed");
+                    string path = url.Substring(7);
                     return File.Exists(path) ? (File.ReadAllText(path), null) : (null, "Couldn't open file " + path);
                 }
                 string server = Environment.GetEnvironmentVariable("GAME_SERVER");
