@@ -414,7 +414,8 @@ public class AngleUse : MonoBehaviour
 
     public void DragAngle(Vector3 pos)
     {
-        tipDiagonalAngle1.transform.localPosition = pos;
+        if (tipDiagonalAngle1)
+            tipDiagonalAngle1.transform.localPosition = pos;
     }
 
     /// <summary>

@@ -43,10 +43,11 @@ public class ChainLightning : MonoBehaviour {
 		// 判断两个坐标
 		float dis = Vector3.Distance(endPositon, startPosition);
 		// Steps every 0.1 s and slows near the end: from 500 away it visits 300, 100, 65, 30, 20,
-		// 10 and stops. Starting within 10 takes no step at all.
+		// 10 and stops. Starting within 10 takes no step at all. A step never passes the end, so
+		// from 150 away one step arrives.
 		while (dis > 10)
 		{
-			startPosition += moveNormalize * speed;
+			startPosition += moveNormalize * Mathf.Min(speed, dis);
 
 			dis = Vector3.Distance(endPositon, startPosition);
 			if (dis > 35 && dis < 200)

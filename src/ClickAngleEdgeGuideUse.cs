@@ -140,7 +140,7 @@ public class ClickAngleEdgeGuideUse: GuideUse
         StartCoroutine(ClickGameObject(Graph, Graph.transform.localPosition, call, () =>
         {
             //开始Move
-            StartCoroutine(Move(0, 0, call));
+            StartCoroutine(Move(0, lineList.Count > 0 ? 0 : 1, call));
         }));
     }
     /// <summary>
@@ -153,12 +153,8 @@ public class ClickAngleEdgeGuideUse: GuideUse
         // Each step starts from wherever the pointer is now, so the pointer travels from target to
         // target.
         Vector3 pos = transform.localPosition;
-        Vector3 pointPos = lineList[index].transform.localPosition;
-        if(clickType == 1)
-        {
-            // Angle targets come from anglePosList, not from the angle object's own transform.
-            pointPos = anglePosList[index];
-        }
+        // Angle targets come from anglePosList, not from the angle object's own transform.
+        Vector3 pointPos = clickType == 1 ? anglePosList[index] : lineList[index].transform.localPosition;
         // t grows by fixedDeltaTime per fixed step, so a move lasts about one second at speed 1.
         // For example, fixedDeltaTime 0.02 gives 50 steps. The last step may push t past 1, which
         // Lerp clamps.
@@ -172,11 +168,7 @@ public class ClickAngleEdgeGuideUse: GuideUse
             yield return new WaitForFixedUpdate();
         }
 
-        GameObject go = lineList[index];
-        if(clickType == 1)
-        {
-            go = angleList[index];
-        }
+        GameObject go = clickType == 1 ? angleList[index] : lineList[index];
         // The next step is started only after the click finishes. Every step runs in a new
         // coroutine, so StopAllCoroutines ends the whole chain at once.
         // The lines are counted in the line pass and the angles in the angle pass.

@@ -5,6 +5,14 @@ public class GeometryAlgorithm {
 	{
 		float a = p3.x, b = p3.y, c = radius, d = p1.x, e = p1.y, f = p2.x, g = p2.y;
 
+		//竖直线没有斜率：x = d，y 由圆方程求出
+		if (f == d)
+		{
+			float h = Mathf.Sqrt(c * c - (d - a) * (d - a));
+			point1 = new Vector2(d, b + h);
+			point2 = new Vector2(d, b - h);
+			return;
+		}
 		float i = (g - e) / (f - d);
 
 		float l = g - i * f;

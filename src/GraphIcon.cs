@@ -143,8 +143,8 @@ public class GraphIcon : MonoBehaviour, IPointerClickHandler
             if (_block == null)
                 CreateBlock();
             // The block is created on first selection and reused after that; it is hidden by
-            // scaling it to zero, not destroyed.
-            _block.transform.localScale = Vector3.one;
+            // scaling it to zero, not destroyed, and stays hidden for a HideBlock icon.
+            _block.transform.localScale = HideBlock ? Vector3.zero : Vector3.one;
         }
         else if(UsualPanelUse.Instance.ChooseGraph != graph.gameObject && isPlaying)
         {

@@ -1175,7 +1175,7 @@ public class GraphSkillUse : MonoBehaviour
         lineUse.Points.Add(point2.transform);
         EventLines.Add(target);
         //设置组
-        if (lineUse.EdgeGroup.Count == 0)
+        if (parallelLine.EdgeGroup.Count == 0)
         {
             parallelLine.EdgeGroup.Add("groupEdge" + point1.name + point2.name);
         }

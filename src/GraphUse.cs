@@ -27,6 +27,9 @@ public class GraphUse : MonoBehaviour
 
     void Start()
     {
+        // AddGrapSkill may already have attached the component. Without this guard a second
+        // GraphSkillUse would be added. It comes first, as CreateIcon's ChangeIcon uses it.
+        if (graphSkill == null) graphSkill = gameObject.AddComponent<GraphSkillUse>();
         // Icon setup runs for any non-circle shape, or for a circle that has a skill type. An
         // untyped shape takes the skill type as its own type.
         if ((MyType != GraphType.无 && MyType != GraphType.圆) || GraphSkill != GraphType.无)
@@ -40,9 +43,6 @@ public class GraphUse : MonoBehaviour
             if (GraphLevel == 0) ChangeActiveIcon(1);
         }
         if (MyType != GraphType.圆) GetGraphAllParallelLines();
-        // AddGrapSkill may already have attached the component. Without this guard a second
-        // GraphSkillUse would be added.
-        if (graphSkill == null) graphSkill = gameObject.AddComponent<GraphSkillUse>();
     }
 
     public void AddGrapSkill()
@@ -1067,6 +1067,7 @@ public class GraphUse : MonoBehaviour
         //关闭所有不属于他的图形
         Clear();
         ChooseLines.Clear();
+        ChooseAngle.Clear();
         foreach (GameObject g in EventLines)
         {
             g.GetComponent<LineButtonUse>().CanClick(false);

@@ -148,10 +148,16 @@ public class LineUse : MonoBehaviour
         Vector2 v2 = size.sizeDelta;
         v2.x = 20;
         size.sizeDelta = v2;
-        // Stopping the coroutine first keeps it from using the markers destroyed next.
+        // Stopping the coroutine first keeps it from using the markers destroyed next; the trail
+        // it made fades out as at the end of a run.
         StopAllCoroutines();
         Destroy(_Point1);
         Destroy(_Point2);
+        foreach (var item in liziList)
+        {
+            Destroy(item, 2);
+        }
+        liziList.Clear();
     }
 
 

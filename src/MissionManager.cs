@@ -181,10 +181,11 @@ public class MissionManager : MonoBehaviour {
 		// Realtime wait, so it still passes when the time scale is zero.
 		yield return new WaitForSecondsRealtime( 1.5f );
 		
-		// Fades alpha up to about 0.55 in fixed steps, then shows the light and next button.
+		// Fades alpha up to about 0.55 a frame at a time on the unscaled clock, then shows the light
+		// and next button.
 		while( Finish.GetComponent<Image>().color.a < 0.549019607843f ) {
-			Finish.GetComponent<Image>().color += Color.black * Time.fixedDeltaTime;
-			yield return new WaitForFixedUpdate();
+			Finish.GetComponent<Image>().color += Color.black * Time.unscaledDeltaTime;
+			yield return null;
 		}
 
 		Finish.transform.Find("Light").gameObject.SetActive( true );

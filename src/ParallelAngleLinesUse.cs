@@ -71,8 +71,7 @@ public class ParallelAngleLinesUse : MonoBehaviour {
 		{
 			return;
 		}
-		// Only the last angle in the group is tested, so an earlier hit is overwritten by a later
-		// miss.
+		// A miss clears only the angle it had hit, so a hit on any angle of the group stands.
 		if (ChooseAngle[0].GetComponent<AngleUse>().MyType == AngleUse.AngleType.Other)
 		{
 			foreach (var item in AngleLineGroups)
@@ -87,7 +86,7 @@ public class ParallelAngleLinesUse : MonoBehaviour {
 							{
 								parallelAngle = angle;
 							}
-							else
+							else if (parallelAngle == angle)
 							{
 								parallelAngle = null;
 							}
@@ -175,6 +174,7 @@ public class ParallelAngleLinesUse : MonoBehaviour {
 	public void Clear()
 	{
 		ChooseAngle.Clear();
+		parallelAngle = null;
 		if (dragParallelAngle)
 		{
 			Destroy(dragParallelAngle);

@@ -270,10 +270,12 @@ public class ParallelAttributeUse : MonoBehaviour {
 
 	private void CreateParallelLine(GameObject line1,GameObject line2)
 	{
-		ParallelFlagSlider[] line1Items = line1.GetComponentsInChildren<ParallelFlagSlider>();
-		ParallelFlagSlider[] line2Items = line2.GetComponentsInChildren<ParallelFlagSlider>();
+		// The flags live under the stage's parallel layer (in this panel), each naming its line.
+		ParallelFlagSlider[] line1Items = System.Array.FindAll(GetComponentsInChildren<ParallelFlagSlider>(), f => f.Line == line1);
+		ParallelFlagSlider[] line2Items = System.Array.FindAll(GetComponentsInChildren<ParallelFlagSlider>(), f => f.Line == line2);
 		// A new pair's flags start at the slider midpoint; with existing flags the value goes 0.03
-		// past one of them.
+		// past the first one with room before the next (past the last one if none has), and where
+		// both lines have flags, that room must be free on the second line too.
 		float val = 0.5f;
 		float def = 0.03f;
 		if (line1Items.Length==0&& line2Items.Length==0 )
@@ -286,7 +288,7 @@ public class ParallelAttributeUse : MonoBehaviour {
 				for (int i = 0; i < line2Items.Length; i++)
 				{
 					val = (line2Items[i].value + def);
-					if (i < line2Items.Length - 1 && line2Items[i].value - def > val)
+					if (i < line2Items.Length - 1 && line2Items[i + 1].value - def > val)
 					{
 						break;
 					}
@@ -296,7 +298,7 @@ public class ParallelAttributeUse : MonoBehaviour {
 				for (int i = 0; i < line1Items.Length; i++)
 				{
 					val = (line1Items[i].value + def);
-					if (i < line1Items.Length - 1 && line1Items[i].value - def > val)
+					if (i < line1Items.Length - 1 && line1Items[i + 1].value - def > val)
 					{
 						break;
 					}
@@ -307,14 +309,14 @@ public class ParallelAttributeUse : MonoBehaviour {
 				for (int i = 0; i < line1Items.Length; i++)
 				{
 					val = (line1Items[i].value + def);
-					if (i < line1Items.Length - 1 && line1Items[i].value - def > val)
+					if (i < line1Items.Length - 1 && line1Items[i + 1].value - def > val)
 					{
-						bool isaddSlider = false;
+						bool isaddSlider = true;
 						for (int j = 0; j < line2Items.Length; j++)
 						{
-							if(val>line1Items[i].value+def && val < line1Items[i].value - def)
+							if(val > line2Items[j].value - def && val < line2Items[j].value + def)
 							{
-								isaddSlider = true;
+								isaddSlider = false;
 								break;
 							}
 						}

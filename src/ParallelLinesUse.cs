@@ -177,8 +177,9 @@ public class ParallelLinesUse : MonoBehaviour
                 }
             }
             // Setting the value fires onSliderValueChanged, which resets needChangeParallelLines
-            // to true.
+            // to true; an equal value fires nothing, so it is reset here too.
             slider.value = f;
+            needChangeParallelLines = true;
         }
     }
 
@@ -244,13 +245,14 @@ public class ParallelLinesUse : MonoBehaviour
             ParallelFlagUse[] flags = GetComponentsInChildren<ParallelFlagUse>();
             foreach (ParallelFlagUse flag in flags)
             {
-                // A flag is clicked when the press falls within 100 local units either side of it
-                // horizontally.
-                if (localpoint.x > flag.transform.localPosition.x - 100)
+                // The first shown flag within 100 local units either side of the press, horizontally,
+                // is clicked; hidden flags ignore it.
+                if (!flag.Hide && localpoint.x > flag.transform.localPosition.x - 100)
                 {
                     if (localpoint.x < flag.transform.localPosition.x + 100)
                     {
                         flag.Click();
+                        break;
                     }
                 }
             }

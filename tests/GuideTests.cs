@@ -35,7 +35,11 @@ namespace Tests
                 int icons = Icons;
                 play.Do(trace);
                 Assert.Equal(icons, Icons);                                   // the player's trace waits
-                for (int i = 0; F("guideEndTip(Clone)") == null; i++, play.Do("wait 0.1")) Assert.True(i < 200, button);
+                for (int i = 0; F("guideEndTip(Clone)") == null; i++, play.Do("wait 0.1"))
+                {
+                    Assert.True(i < 200, button);
+                    Assert.All(F("Panel/Line").GetComponentsInChildren<GraphBlock>(), b => Assert.Equal(Vector3.zero, b.transform.localScale));   // the guide's shape shows no fill
+                }
                 Assert.Equal("试试看！", F("guideEndTip(Clone)").GetComponent<Text>().text);
                 Assert.Null(F("stop"));
                 Assert.Null(Guide);

@@ -1,6 +1,7 @@
 // Parallel lines on stage_02_01 (jobs G11, G12), then ParallelAttributeUse's branches. Screen = panel-local + (960,540):
 // line0 [A,E,B] y=-200 is crossed by line2 [A,D], line3 [B,C], line4 [E,G] (all parallel); angle0 ABC at B and
 // angle1 BEG at E are corresponding angles. Flags: line2_0/line3_0 group p2, line2_1/line4_0 group p3.
+using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -34,9 +35,11 @@ namespace Tests
             Assert.Null(Play.Find("CrossLineAngleTip(Clone)"));
             ParallelFlagSlider[] made = Flags.Skip(6).ToArray();
             Assert.Equal(new[] { "line3", "line4" }, made.Select(f => f.Line.name));
-            Assert.All(made, f => Assert.Equal((0.5f, made[0].ParallelGroup, Colour(made[0])), (f.value, f.ParallelGroup, Colour(f))));
+            // 0.03 past line3_0 (0.35), a value free on line4 (line4_0 at 0.65).
+            Assert.All(made, f => Assert.Equal((0.38f, made[0].ParallelGroup, Colour(made[0])), (f.value, f.ParallelGroup, Colour(f))));
             Assert.StartsWith("parallelFlag", made[0].ParallelGroup);
-            Assert.Equal(new Vector3(960, 515, 0), made[0].transform.GetChild(0).position);
+            Vector3 handle = made[0].transform.GetChild(0).position;
+            Assert.Equal((974.6f, 566.2f), ((float)Math.Round(handle.x, 1), (float)Math.Round(handle.y, 1)));
             // Now line3 || line4: the same slide makes no second pair.
             play.Do(FromAngle0 + "1310,390");
             Assert.Equal(8, Flags.Length);

@@ -181,6 +181,11 @@ namespace Tests
             play.Do("wait 2.5");
             Assert.True(F("Finish/Light").activeSelf && F("Finish/Next").activeSelf);
             Assert.Equal(0.55f, F("Finish").GetComponent<Image>().color.a, 1);
+            // Panned up, the square is made 100 below its mission icon: the lightning still lands on it.
+            Open(play, "stage_01_02");
+            play.Do("drag2 Panel 800,500 970,840 1100,500 1270,840\ndrag Panel 630,730 930,730 930,1030 630,1030 630,730\nwait 0.3");
+            Assert.Null(F("missionTrailParticle(Clone)"));
+            Assert.Equal("ElementBling", Mission("四边形_0").GetComponent<Image>().material.name);
         }
 
         [Fact]

@@ -383,6 +383,7 @@ namespace UnityEngine
         static float step = 0.02f;
         public static float time { get { return (float)t; } }
         public static float deltaTime { get { return step; } }
+        public static float unscaledDeltaTime { get { return step; } }
         public static float fixedDeltaTime { get { return step; } }
         internal static void Advance() { t += step; }
         internal static void Reset() { t = 0; step = 0.02f; }
