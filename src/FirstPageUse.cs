@@ -11,7 +11,7 @@ public class FirstPageUse : MonoBehaviour {
     public GameObject Pattern;
     GameObject Account;
     NetWorkControl netWorkControl;
-    Coroutine Routine;
+    Coroutine titleRoutine;
     float clickTime;
 
     int targetFrameRate = 100;
@@ -56,7 +56,7 @@ public class FirstPageUse : MonoBehaviour {
     {
         ChangeBg();
         // The coroutine is kept so Click can stop the title animation partway through.
-        Routine = StartCoroutine(coRoutine());
+        titleRoutine = StartCoroutine(TitleAnimation());
         if (_network && netWorkControl != null)
             netWorkControl.CheckVersion(OpenUpdateVersion);
     }
@@ -133,7 +133,7 @@ public class FirstPageUse : MonoBehaviour {
             // this one.
             Setup.GetComponent<Button>().interactable = false;
             //停止播放字幕动画
-            StopCoroutine(Routine);
+            StopCoroutine(titleRoutine);
             OpenAccountWindown(0);
         }
         else GameSceneManager.Instance.LoadScene("Menu", true);
@@ -157,7 +157,7 @@ public class FirstPageUse : MonoBehaviour {
     /// The title drops from y 910 to 536 in 30 steps of about 12.47, rises to 595 in 10 steps of
     /// 5.9, and settles back to 536 in 9 steps.
     /// </summary>
-    IEnumerator coRoutine()
+    IEnumerator TitleAnimation()
     {
         float x = 0; float y = 0;
         float dx = 0; float dy = 0;

@@ -57,8 +57,8 @@ public class GenderSelectUse : MonoBehaviour {
         char[] ch = str.ToCharArray();
         for (int i = 0, length = ch.Length; i < length; i++)
         {
-            int temp = Encoding.UTF8.GetBytes(ch[i].ToString()).Length;
-            ByteLength += Mathf.Clamp(temp, 1, 2);
+            int byteCount = Encoding.UTF8.GetBytes(ch[i].ToString()).Length;
+            ByteLength += Mathf.Clamp(byteCount, 1, 2);
         }
         return ByteLength;
     }
@@ -87,15 +87,15 @@ public class GenderSelectUse : MonoBehaviour {
         SetGender(FemaleButton, true);
     }
 
-    private void SetGender(GameObject gender,bool sele)
+    private void SetGender(GameObject button,bool selected)
     {
-        Vector3 vec3= Vector3.one;
-        if (!sele)
+        Vector3 scale= Vector3.one;
+        if (!selected)
         {
-            vec3 = Vector3.zero;
+            scale = Vector3.zero;
         }
 
-        gender.transform.GetChild(0).localScale = vec3;
+        button.transform.GetChild(0).localScale = scale;
 
     }
 

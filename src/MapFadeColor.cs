@@ -112,36 +112,34 @@ public class MapFadeColor : BaseMeshEffect
             {
                 return;
             }
-            // The names are swapped against the axes: bottomY/topY hold the x range and
-            // leftX/rightX hold the y range.
-            float bottomY = lst[0].position.x;
-            float topY = lst[0].position.x;
-            float leftX = lst[0].position.y;
-            float rightX = lst[0].position.y;
+            float minX = lst[0].position.x;
+            float maxX = lst[0].position.x;
+            float minY = lst[0].position.y;
+            float maxY = lst[0].position.y;
             for (int i = 1; i < lst.Count; i++)
             {
                 //垂直方向比较
                 float yPos = lst[i].position.y;
                 // The else-if is enough because a value cannot be both a new maximum and a new
                 // minimum once both start at the first vertex.
-                if (yPos > rightX)
+                if (yPos > maxY)
                 {
-                    rightX = yPos;
+                    maxY = yPos;
                 }
-                else if (yPos < leftX)
+                else if (yPos < minY)
                 {
-                    leftX = yPos;
+                    minY = yPos;
                 }
 
                 //水平方向比较
                 float xPos = lst[i].position.x;
-                if (xPos > topY)
+                if (xPos > maxX)
                 {
-                    topY = xPos;
+                    maxX = xPos;
                 }
-                else if (xPos < bottomY)
+                else if (xPos < minX)
                 {
-                    bottomY = xPos;
+                    minX = xPos;
                 }
             }
 
@@ -153,11 +151,11 @@ public class MapFadeColor : BaseMeshEffect
                 {
                     // If every vertex has the same y, this divides by zero and the rate becomes
                     // NaN or infinity.
-                    rate = (uiVertex.position.y - leftX) / (rightX - leftX);
+                    rate = (uiVertex.position.y - minY) / (maxY - minY);
                 }
                 else
                 {
-                    rate = (uiVertex.position.x - bottomY) / (topY - bottomY);
+                    rate = (uiVertex.position.x - minX) / (maxX - minX);
                 }
 
                 // Maps the minimum coordinate to startColr and the maximum to color; e.g. a vertex

@@ -130,21 +130,21 @@ public class StageDataManager : MonoBehaviour
         // The first row is a header. Each remaining line is keyed by the text before its first
         // comma, and a later duplicate key replaces an earlier one. Lines that end in '\r' keep it
         // in the last field.
-        string[] temp = content.Split(new char[] { '\n' });
-        for (int i = 1; i < temp.Length; i++)
+        string[] lines = content.Split(new char[] { '\n' });
+        for (int i = 1; i < lines.Length; i++)
         {
-            string ss = temp[i];
-            if (string.IsNullOrEmpty(ss))
+            string line = lines[i];
+            if (string.IsNullOrEmpty(line))
             {
                 continue;
             }
-            int comma = ss.IndexOf(",");
+            int comma = line.IndexOf(",");
             if (comma < 0)
             {
                 continue;
             }
-            string key = ss.Substring(0, comma);
-            MissionDic[key] = ss;
+            string key = line.Substring(0, comma);
+            MissionDic[key] = line;
         }
     }
 
@@ -159,18 +159,17 @@ public class StageDataManager : MonoBehaviour
     {
         // Stored as "chapter_stage", for example "3_7". GetGameProgress splits it on '_' and needs
         // both parts to be integers.
-        string stage = _chapter + "_" + Stage;
-        PlayerPrefs.SetString(progressKey, stage);
+        PlayerPrefs.SetString(progressKey, _chapter + "_" + Stage);
     }
 
     private void GetGameProgress()
     {
         if (PlayerPrefs.HasKey(progressKey))
         {
-            string[] temp = PlayerPrefs.GetString(progressKey).Split(new char[] { '_' });
+            string[] parts = PlayerPrefs.GetString(progressKey).Split(new char[] { '_' });
             // int.Parse throws on a malformed value, which would stop Awake from finishing.
-            _chapter = int.Parse(temp[0]);
-            _stage = int.Parse(temp[1]);
+            _chapter = int.Parse(parts[0]);
+            _stage = int.Parse(parts[1]);
             _playChapter = _chapter;
         }
     }

@@ -69,12 +69,12 @@ public class StageManager : MonoBehaviour
         }
     }
 
-    public void LoadStage(string sceneStage)
+    public void LoadStage(string json)
     {
         JsonModel.StageJsonData sjd;
         try
         {
-            sjd = JsonUtility.FromJson<JsonModel.StageJsonData>(sceneStage);
+            sjd = JsonUtility.FromJson<JsonModel.StageJsonData>(json);
         }
         catch (Exception ep)
         {
@@ -309,8 +309,7 @@ public class StageManager : MonoBehaviour
             go = Instantiate(Resources.Load<GameObject>("Graph"), Graph);
             go.name = "graph" + n;
             RectTransform rt = go.transform as RectTransform;
-            Vector2 pos = gjd.position;
-            rt.anchoredPosition = pos;
+            rt.anchoredPosition = gjd.position;
             rt.localEulerAngles = new Vector3(0, 0, gjd.angle);
             GraphUse graphUse = go.GetComponent<GraphUse>();
             graphUse.AddGrapSkill();
@@ -343,14 +342,14 @@ public class StageManager : MonoBehaviour
         string mission = StageDataManager.Instance.GetMission(StageDataManager.Instance.SceneStage);
         if (!string.IsNullOrEmpty(mission))
         {
-            string[] temps = mission.Split(new char[] { ',' });
+            string[] columns = mission.Split(new char[] { ',' });
             // The first column is the stage key and the last is skipped. Column i holds how many
             // shapes of GraphType i to ask for, so the CSV column order must follow the enum. For
             // example, a value of 2 in column 3 adds two missions of type 3.
-            for (int i = 1; i < temps.Length - 1; i++)
+            for (int i = 1; i < columns.Length - 1; i++)
             {
                 int graphNum = 0;
-                if (int.TryParse(temps[i], out graphNum))
+                if (int.TryParse(columns[i], out graphNum))
                 {
                     GraphUse.GraphType gt = (GraphUse.GraphType)i;
                     for (int j = 0; j < graphNum; j++)

@@ -133,9 +133,9 @@ public class RegisterUse : MonoBehaviour
         }
     }
 
-    private void CheckPassword(string code)
+    private void CheckPassword(string password)
     {
-        if (string.IsNullOrEmpty(code) || code.Length < 6)
+        if (string.IsNullOrEmpty(password) || password.Length < 6)
         {
             PasswordTip.SetActive(true);
         }
@@ -145,11 +145,11 @@ public class RegisterUse : MonoBehaviour
         }
     }
 
-    private void CheckConfirmPassword(string code)
+    private void CheckConfirmPassword(string confirmPassword)
     {
         // Compared against the current password text, so this tip updates only when the confirm
         // field changes, not when the password field changes.
-        if (!string.IsNullOrEmpty(code) && code == PasswordInput.text)
+        if (!string.IsNullOrEmpty(confirmPassword) && confirmPassword == PasswordInput.text)
         {
             ConfirmPasswordTip.SetActive(false);
         }
