@@ -45,7 +45,7 @@ public class AccountInfoUse : MonoBehaviour {
             {
                 HttpLoginRequest request = new HttpLoginRequest()
                 {
-                    gameid = 1003,
+                    gameid = GAME_ID,
                     mobile = playerAccount.mobile,
                     password = playerAccount.password
                 };
@@ -129,7 +129,7 @@ public class AccountInfoUse : MonoBehaviour {
 
         HttpRegisterRequest register = new HttpRegisterRequest()
         {
-            gameid = 1003,
+            gameid = GAME_ID,
             platform = NetWorkControl.PLATFORM,
             channel = 0,
             mobile = phoneNum,
@@ -147,7 +147,7 @@ public class AccountInfoUse : MonoBehaviour {
 
         HttpLoginRequest request = new HttpLoginRequest()
         {
-            gameid = 1003,
+            gameid = GAME_ID,
             mobile = playerAccount.mobile,
             password = playerAccount.password
         };
@@ -175,7 +175,7 @@ public class AccountInfoUse : MonoBehaviour {
 
         NetWorkControl.AddHttpRequest(new HttpCodeRequest()
         {
-            gameid = 1003,
+            gameid = GAME_ID,
             mobile = phoneNum
         }, HttpType.code, (code) => {
             RegisterUse ru = RegisterWindown.GetComponent<RegisterUse>();
@@ -275,7 +275,7 @@ public class AccountInfoUse : MonoBehaviour {
 
         HttpLoginRequest request = new HttpLoginRequest()
         {
-            gameid = 1003,
+            gameid = GAME_ID,
             mobile = phoneNum,
             password = password
         };

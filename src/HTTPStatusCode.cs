@@ -66,7 +66,7 @@ public class HTTPStatusCode : MonoBehaviour {
 				Debug.LogError( "当前无网络" );
 				// Needs a prefab "Tips" in Resources and an active object named "Canvas", or this
 				// line throws.
-				GameObject obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform ) as GameObject;
+				GameObject obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform );
 				obj.GetComponent<TipsUse>().Init( "当前无网络，请连接网络后重试。", Color.white );
 				return false;
 
@@ -74,50 +74,50 @@ public class HTTPStatusCode : MonoBehaviour {
 			case PARAMETER_NAME_ERROR: 
 			case USER_NAME_ERROR:
 				Debug.LogError( "用户名错误" );
-				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform ) as GameObject;
+				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform );
 				obj.GetComponent<TipsUse>().Init( "手机号错误，请确认您的手机号。", Color.white );
 				return false;
 			case PARAMETER_PASSWORD_ERROR:
 			case USER_PASSWORD_ERROR:
 				Debug.LogError( "密码错误" );
-				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform ) as GameObject;
+				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform );
 				obj.GetComponent<TipsUse>().Init( "密码错误，请确认您的密码。", Color.white );
 				return false;
 			case USER_NAME_PASSWORD_ERROR:
 				Debug.LogError( "用户名或密码错误" );
-				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform ) as GameObject;
+				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform );
 				obj.GetComponent<TipsUse>().Init( "手机号或密码错误，请确认后再次登录。", Color.white );
 				// Unlike the other errors this breaks out of the switch, but still returns false
 				// below.
 				break;
 			case PARAMETER_ALL_ERROR:
 				Debug.LogError( "用户名或密码错误" );
-				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform ) as GameObject;
+				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform );
 				obj.GetComponent<TipsUse>().Init( "帐号已经存在。", Color.white );
 				return false;
 			case NONE_DATA_ERROR:
 				Debug.LogError( "不存在此数据" );
-				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform ) as GameObject;
+				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform );
 				obj.GetComponent<TipsUse>().Init( "该数据不存在，请确认。", Color.white );
 				return false;
 			case NONE_CACHE_ERROR:
 				Debug.LogError( "缓存中不存在此数据" );
-				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform ) as GameObject;
+				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform );
 				obj.GetComponent<TipsUse>().Init( "无法校验该缓存，请联系客服。", Color.white );
 				return false;
 			case WRITE_DATA_ERROR:
 				Debug.LogError( "写入数据失败" );
-				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform ) as GameObject;
+				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform );
 				obj.GetComponent<TipsUse>().Init( "提交数据失败，请稍后再试。", Color.white );
 				return false;
 			case PARAMETER_ERROR:
 				Debug.LogError( "参数错误" );
-				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform ) as GameObject;
+				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform );
 				obj.GetComponent<TipsUse>().Init( "参数错误，请确认所有信息填写完毕。", Color.white );
 				return false;
 			case CODE_ERROR:
 				Debug.LogError( "验证码错误" );
-				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform ) as GameObject;
+				obj = Instantiate( Resources.Load<GameObject>("Tips"), GameObject.Find("Canvas").transform );
 				obj.GetComponent<TipsUse>().Init( "验证码错误，请输入正确的验证码。", Color.white );
 				return false;
 		}

@@ -178,7 +178,7 @@ public class NetWorkControl : MonoBehaviour
         if (Application.internetReachability == NetworkReachability.NotReachable)     //判断设备是否联网
         {
             Debug.Log("当前网络 : 无网络");
-            HTTPStatusCode.CheckStatusCode(0);
+            HTTPStatusCode.CheckStatusCode(HTTPStatusCode.NONE_NETWORK);
         }
         else if (Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork)     //判断设备是否使用移动网络
         {
@@ -245,21 +245,21 @@ public class NetWorkControl : MonoBehaviour
                 HttpRequestList.RemoveAt(0);
                 if (Application.internetReachability == NetworkReachability.NotReachable)
                 {
-                    HTTPStatusCode.CheckStatusCode(0);
+                    HTTPStatusCode.CheckStatusCode(HTTPStatusCode.NONE_NETWORK);
                     waiting = true;
                     yield return new WaitForFixedUpdate();
                     continue;
                 }
                 // The signature header is the MD5 of the exact JSON body plus KEY; the body sent
                 // below must be these same bytes, or the signature will not match.
-                Dictionary<string, string> MD5KEY = new Dictionary<string, string>();
-                MD5KEY.Add("MD5", Encrypt(ho.message));
+                Dictionary<string, string> headers = new Dictionary<string, string>();
+                headers.Add("MD5", Encrypt(ho.message));
               
                 WWW www = null;
                 switch (ho.type)
                 {
                     case HttpType.register:
-                        www = new WWW(REGISITER_URL, Encoding.UTF8.GetBytes(ho.message), MD5KEY);
+                        www = new WWW(REGISITER_URL, Encoding.UTF8.GetBytes(ho.message), headers);
                         yield return www;
                         if (www.error == null)
                         {
@@ -278,7 +278,7 @@ public class NetWorkControl : MonoBehaviour
                         }
                         break;
                     case HttpType.login:
-                        www = new WWW(LOGIN_URL, Encoding.UTF8.GetBytes(ho.message), MD5KEY);
+                        www = new WWW(LOGIN_URL, Encoding.UTF8.GetBytes(ho.message), headers);
                         yield return www;
                         if (www.error == null)
                         {
@@ -299,7 +299,7 @@ public class NetWorkControl : MonoBehaviour
                         }
                         break;
                     case HttpType.loginplayer:
-                        www = new WWW(LOGIN_PLAYER_URL, Encoding.UTF8.GetBytes(ho.message), MD5KEY);
+                        www = new WWW(LOGIN_PLAYER_URL, Encoding.UTF8.GetBytes(ho.message), headers);
                         yield return www;
                         if (www.error == null)
                         {
@@ -318,7 +318,7 @@ public class NetWorkControl : MonoBehaviour
                         }
                         break;
                     case HttpType.creatplayer:
-                        www = new WWW(CREAT_PLAYER_URL, Encoding.UTF8.GetBytes(ho.message), MD5KEY);
+                        www = new WWW(CREAT_PLAYER_URL, Encoding.UTF8.GetBytes(ho.message), headers);
                         yield return www;
                         if (www.error == null)
                         {
@@ -339,7 +339,7 @@ public class NetWorkControl : MonoBehaviour
                         }
                         break;
                     case HttpType.code:
-                        www = new WWW(CHECK_CODE_URL, Encoding.UTF8.GetBytes(ho.message), MD5KEY);
+                        www = new WWW(CHECK_CODE_URL, Encoding.UTF8.GetBytes(ho.message), headers);
                         yield return www;
                         if (www.error == null)
                         {
@@ -352,7 +352,7 @@ public class NetWorkControl : MonoBehaviour
                         }
                         break;
                     case HttpType.version:
-                        www = new WWW(VERSION_URL, Encoding.UTF8.GetBytes(ho.message), MD5KEY);
+                        www = new WWW(VERSION_URL, Encoding.UTF8.GetBytes(ho.message), headers);
                         yield return www;
                         if (www.error == null)
                         {
@@ -370,7 +370,7 @@ public class NetWorkControl : MonoBehaviour
                         }                           
                         break;
                     case HttpType.gameplaymsg:
-                        www = new WWW(GAME_PLAYMSG_URL, Encoding.UTF8.GetBytes(ho.message), MD5KEY);
+                        www = new WWW(GAME_PLAYMSG_URL, Encoding.UTF8.GetBytes(ho.message), headers);
                         yield return www;
                         if (www.error == null)
                         {
