@@ -11,6 +11,5 @@ public enum GuideType
     ClickAngleEdge  //ClickAngleEdgeGuideUse 点击边和角
 }
 
-// ParallelLinesUse、StageButtonUse 和 MissionElementUse 的 using 引用了这两个命名空间，但没有用到其中的内容
-namespace Events { }
+// MissionElementUse 的 using 引用了这个命名空间，但没有用到其中的内容
 namespace UnityEngine.UI.Extensions { }

@@ -1,4 +1,3 @@
-using Events;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
@@ -6,8 +5,8 @@ using LitJson;
 
 public class StageButtonUse : MonoBehaviour
 {
-    Color color1 = new Color(1f, 0.80392156862745101f, 0.22745098039215686f, 1);
-    Color color2 = new Color(0.86666666666666667f, 0.86666666666666667f, 0.86666666666666667f, 1);
+    Color passedColor = new Color(1f, 0.80392156862745101f, 0.22745098039215686f, 1);
+    Color unpassedColor = new Color(0.86666666666666667f, 0.86666666666666667f, 0.86666666666666667f, 1);
     public StageButtonUse()
     {
     }
@@ -31,7 +30,7 @@ public class StageButtonUse : MonoBehaviour
                 // ranked below the current progress counts as passed.
                 if ((chapter - 1) * 15 + stage < (StageDataManager.Instance.Chapter - 1) * 15 + StageDataManager.Instance.Stage)
                 {
-                    itemImage.color = color1;
+                    itemImage.color = passedColor;
                     if (!StageDataManager.Instance.PassAll)
                     {
                         // Passed stages are hidden unless PassAll is set.
@@ -40,7 +39,7 @@ public class StageButtonUse : MonoBehaviour
                 }
                 else
                 {
-                    itemImage.color = color2;
+                    itemImage.color = unpassedColor;
                 }
                 Text text = GetComponentInChildren<Text>();
                 text.text = stage + string.Empty;
@@ -59,11 +58,11 @@ public class StageButtonUse : MonoBehaviour
             Image itemImage = GetComponent<Image>();
             if ((chapter - 1) * 15 + stage < (StageDataManager.Instance.Chapter - 1) * 15 + StageDataManager.Instance.Stage)
             {
-                itemImage.color = color1;
+                itemImage.color = passedColor;
             }
             else
             {
-                itemImage.color = color2;
+                itemImage.color = unpassedColor;
             }
             Text text = GetComponentInChildren<Text>();
             text.text = stage + string.Empty;
