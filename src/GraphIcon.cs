@@ -78,8 +78,8 @@ public class GraphIcon : MonoBehaviour, IPointerClickHandler
         _block.transform.localPosition = Vector3.zero;
         RectTransform rect = _block.AddComponent<RectTransform>();
 
-        GraphBlock points = _block.AddComponent<GraphBlock>();
-        points.SetPoints(_Points, Color.white);
+        GraphBlock graphBlock = _block.AddComponent<GraphBlock>();
+        graphBlock.SetPoints(_Points, Color.white);
     }
 
     public void Clear()

@@ -129,23 +129,23 @@ public class GraphUse : MonoBehaviour
     {
         Vector2 v1 = point1.transform.localPosition;
         Vector2 v2 = point2.transform.localPosition;
-        float a = Vector2.Distance(v1, v2);//两点的距离
-        Vector2 b = v1 - v2;
-        Vector2 c = new Vector2((v1.x + v2.x) * 0.5f, (v1.y + v2.y) * 0.5f);//两点中点
+        float distance = Vector2.Distance(v1, v2);//两点的距离
+        Vector2 dir = v1 - v2;
+        Vector2 mid = new Vector2((v1.x + v2.x) * 0.5f, (v1.y + v2.y) * 0.5f);//两点中点
         // Atan2 gives the angle of the vector from v2 to v1 in degrees. Subtracting 90 turns the
         // image so its height, set to the length below, lies along that vector. Example: v1 =
         // (0,10), v2 = (0,0) gives 90, then 0, so no rotation.
-        float d = Mathf.Atan2(b.y, b.x) * Mathf.Rad2Deg;//反正切角度
-        d -= 90;
+        float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;//反正切角度
+        angle -= 90;
         // Keeps the angle in 0 to 360. For example, -90 becomes 270.
-        if (d < 0) d += 360;
+        if (angle < 0) angle += 360;
         GameObject g = Instantiate(Resources.Load<GameObject>("Line"), UsualPanelUse.Instance.transform.parent.GetComponent<StageManager>().Line);
         RectTransform rect = g.transform as RectTransform;
         // Width 20 is the line thickness and height is the distance between the two points, so the
         // anchoredPosition at the midpoint centres the line between them.
-        rect.sizeDelta = new Vector2(20, a);
-        rect.localEulerAngles = new Vector3(0, 0, d);
-        rect.anchoredPosition = c;
+        rect.sizeDelta = new Vector2(20, distance);
+        rect.localEulerAngles = new Vector3(0, 0, angle);
+        rect.anchoredPosition = mid;
         g.GetComponent<LineUse>().Points.Clear();
         g.GetComponent<LineUse>().Points.Add(point1.transform);
         g.GetComponent<LineUse>().Points.Add(point2.transform);
@@ -202,10 +202,10 @@ public class GraphUse : MonoBehaviour
                 ChooseLines.Add(line);
                 // The clip index cycles with the number of picks: counts 1 to 4 map to themselves,
                 // and 5 maps to 1 instead of 0. Here the count is always 1.
-                var v1 = ChooseLines.Count % 5;
-                if (v1 == 0)
-                    v1 = 1;
-                AudioManager.Instance.Play(DefineModel.AudioType.图形选择进化条件音效, v1);
+                var clipIndex = ChooseLines.Count % 5;
+                if (clipIndex == 0)
+                    clipIndex = 1;
+                AudioManager.Instance.Play(DefineModel.AudioType.图形选择进化条件音效, clipIndex);
             }
             else
             {
@@ -214,10 +214,10 @@ public class GraphUse : MonoBehaviour
                 // A second or later line is accepted only if it shares a non-empty EdgeGroup tag
                 // with the first chosen line. Every accepted line is compared against
                 // ChooseLines[0], never against the latest pick.
-                foreach (string v1 in buttonUse.EdgeGroup)
+                foreach (string group in buttonUse.EdgeGroup)
                 {
-                    if (string.IsNullOrEmpty(v1)) continue;
-                    if (linebutton.EdgeGroup.Contains(v1))
+                    if (string.IsNullOrEmpty(group)) continue;
+                    if (linebutton.EdgeGroup.Contains(group))
                     {
                         haveSame = true;
                         break;
@@ -226,10 +226,10 @@ public class GraphUse : MonoBehaviour
                 if (haveSame)
                 {
                     ChooseLines.Add(line);
-                    var v1 = ChooseLines.Count % 5;
-                    if (v1 == 0)
-                        v1 = 1;
-                    AudioManager.Instance.Play(DefineModel.AudioType.图形选择进化条件音效, v1);
+                    var clipIndex = ChooseLines.Count % 5;
+                    if (clipIndex == 0)
+                        clipIndex = 1;
+                    AudioManager.Instance.Play(DefineModel.AudioType.图形选择进化条件音效, clipIndex);
                 }
                 else
                 {
@@ -333,10 +333,10 @@ public class GraphUse : MonoBehaviour
             if (ChooseAngle.Count == 0)
             {
                 ChooseAngle.Add(angle);
-                var v1 = ChooseAngle.Count % 5;
-                if (v1 == 0)
-                    v1 = 1;
-                AudioManager.Instance.Play(DefineModel.AudioType.图形选择进化条件音效, v1);
+                var clipIndex = ChooseAngle.Count % 5;
+                if (clipIndex == 0)
+                    clipIndex = 1;
+                AudioManager.Instance.Play(DefineModel.AudioType.图形选择进化条件音效, clipIndex);
             }
             else if (ChooseAngle.Count > 0)
             {
@@ -346,10 +346,10 @@ public class GraphUse : MonoBehaviour
                 if (ChooseAngle.Count == 2 && angleUse.MyType == AngleUse.AngleType.Right)
                 {
                     ChooseAngle.Add(angle);
-                    var v1 = ChooseAngle.Count % 5;
-                    if (v1 == 0)
-                        v1 = 1;
-                    AudioManager.Instance.Play(DefineModel.AudioType.图形选择进化条件音效, v1);
+                    var clipIndex = ChooseAngle.Count % 5;
+                    if (clipIndex == 0)
+                        clipIndex = 1;
+                    AudioManager.Instance.Play(DefineModel.AudioType.图形选择进化条件音效, clipIndex);
                 }
                 else if (angleUse.MyType == chooseAngleUse.MyType)
                 {
@@ -358,19 +358,19 @@ public class GraphUse : MonoBehaviour
                     if (angleUse.MyType == AngleUse.AngleType.Right)
                     {
                         ChooseAngle.Add(angle);
-                        var v1 = ChooseAngle.Count % 5;
-                        if (v1 == 0)
-                            v1 = 1;
-                        AudioManager.Instance.Play(DefineModel.AudioType.图形选择进化条件音效, v1);
+                        var clipIndex = ChooseAngle.Count % 5;
+                        if (clipIndex == 0)
+                            clipIndex = 1;
+                        AudioManager.Instance.Play(DefineModel.AudioType.图形选择进化条件音效, clipIndex);
                         //所有无角度都可以选择在一起 为了直角三角形进化
                     }
                     else
                     {
                         bool haveSame = false;
-                        foreach (string v1 in angleUse.AngleGroup)
+                        foreach (string group in angleUse.AngleGroup)
                         {
-                            if (string.IsNullOrEmpty(v1)) continue;
-                            if (chooseAngleUse.AngleGroup.Contains(v1))
+                            if (string.IsNullOrEmpty(group)) continue;
+                            if (chooseAngleUse.AngleGroup.Contains(group))
                             {
                                 haveSame = true;
                                 break;
@@ -379,10 +379,10 @@ public class GraphUse : MonoBehaviour
                         if (haveSame)
                         {
                             ChooseAngle.Add(angle);
-                            var v1 = ChooseAngle.Count % 5;
-                            if (v1 == 0)
-                                v1 = 1;
-                            AudioManager.Instance.Play(DefineModel.AudioType.图形选择进化条件音效, v1);
+                            var clipIndex = ChooseAngle.Count % 5;
+                            if (clipIndex == 0)
+                                clipIndex = 1;
+                            AudioManager.Instance.Play(DefineModel.AudioType.图形选择进化条件音效, clipIndex);
                         }
                         else
                         {
@@ -553,8 +553,8 @@ public class GraphUse : MonoBehaviour
             }
             ///存在这样一种情况，两个边被选中，是四边形中的两个对边，但是没有平行
             ///因为两个对边都没有平行，所以在没有限制是否相同平行符号的情况下，就选中成功了
-            bool isTrue = true;//默认选择成功
-            // With zero or two sides already chosen, isTrue stays true and any side in
+            bool accepted = true;//默认选择成功
+            // With zero or two sides already chosen, accepted stays true and any side in
             // EventParallelLines is accepted. The group check only runs at counts 1 and 3.
             if (ChooseParallelLines.Count > 0)
             {
@@ -565,10 +565,10 @@ public class GraphUse : MonoBehaviour
                     {
                         if (pfs.ParallelGroup == parallelGroup)
                         {
-                            isTrue = true;
+                            accepted = true;
                             break;
                         }
-                        else isTrue = false;
+                        else accepted = false;
                     }
                 }
                 else if (ChooseParallelLines.Count ==3)
@@ -579,14 +579,14 @@ public class GraphUse : MonoBehaviour
                     {
                         if (pfs.ParallelGroup == parallelGroup)
                         {
-                            isTrue = true;
+                            accepted = true;
                             break;
                         }
-                        else isTrue = false;
+                        else accepted = false;
                     }
                 }
             }
-            if (!isTrue)
+            if (!accepted)
             {
                 NoChoose();
                 return;
@@ -724,11 +724,11 @@ public class GraphUse : MonoBehaviour
             StopCoroutine(upgradeCoroutine);
         }
         yield return new WaitForSeconds(0.1f);
-        GraphIcon graph = GetComponentInChildren<GraphIcon>();
+        GraphIcon icon = GetComponentInChildren<GraphIcon>();
         AudioManager.Instance.Play(DefineModel.AudioType.图形进行进化音效);
         // Passing GraphType.无 makes ChangeIcon use MyType as it is when the animation ends.
         // upgrade false lets it recolour the icon, run the mission check and raise GraphLevel.
-        upgradeCoroutine = StartCoroutine(graph.UpgradeScale(() => { ChangeIcon(GraphType.无, false); }));
+        upgradeCoroutine = StartCoroutine(icon.UpgradeScale(() => { ChangeIcon(GraphType.无, false); }));
     }
 
     public string IconSpritePath(GraphType mt)
