@@ -22,7 +22,7 @@ public class EdgeGroupEffectUse : MonoBehaviour
     /// <summary>
     /// 边线旋转特效：沿边线从 p0 移动到 p1（center 不使用）
     /// </summary>
-    public void ShowEffect2(Transform p0, Transform p1, Vector3 center)
+    public void ShowLineEffect(Transform p0, Transform p1, Vector3 center)
     {
         Play(p0.localPosition, p1.localPosition);
     }
@@ -30,7 +30,7 @@ public class EdgeGroupEffectUse : MonoBehaviour
     /// <summary>
     /// 角移动特效：从原角位置移动到目标位置（center 不使用）
     /// </summary>
-    public void ShowEffect3(Vector2 originPos, Vector2 targetPos, Vector3 center)
+    public void ShowAngleEffect(Vector2 originPos, Vector2 targetPos, Vector3 center)
     {
         Play(originPos, targetPos);
     }
@@ -38,7 +38,7 @@ public class EdgeGroupEffectUse : MonoBehaviour
     /// <summary>
     /// 组内特效：从 pos 移动到图的中心
     /// </summary>
-    public void ShowEffect4(Vector2 pos, Vector3 center)
+    public void ShowCenterEffect(Vector2 pos, Vector3 center)
     {
         Play(pos, center);
     }

@@ -160,18 +160,18 @@ public class GraphSkillUse : MonoBehaviour
             GameObject originTarget = null;
             for (int i = 0; i < Points.Count; i++)
             {
-                int max1 = i - 1;
-                int max2 = i + 1;
+                int prev = i - 1;
+                int next = i + 1;
                 if (i == 0)
                 {
-                    max1 = Points.Count - 1;
+                    prev = Points.Count - 1;
                 }
                 if (i == Points.Count - 1)
                 {
-                    max2 = 0;
+                    next = 0;
                 }
-                Vector2 dir1 = Points[max1].transform.localPosition - Points[i].transform.localPosition;
-                Vector2 dir2 = Points[max2].transform.localPosition - Points[i].transform.localPosition;
+                Vector2 dir1 = Points[prev].transform.localPosition - Points[i].transform.localPosition;
+                Vector2 dir2 = Points[next].transform.localPosition - Points[i].transform.localPosition;
                 float angle = Vector2.Angle(dir1, dir2);
                 if (Mathf.Abs(angle - 90) < 1)
                 {
@@ -183,11 +183,11 @@ public class GraphSkillUse : MonoBehaviour
                         if (ang.MyType==AngleUse.AngleType.Other)
                         {
                             
-                            if (ang.Points[1] == Points[max1].transform)
+                            if (ang.Points[1] == Points[prev].transform)
                             {
                                 isSame1 = true;
                             }
-                            if (ang.Points[1] == Points[max2].transform)
+                            if (ang.Points[1] == Points[next].transform)
                             {
                                 isSame2 = true;
                             }
@@ -199,8 +199,8 @@ public class GraphSkillUse : MonoBehaviour
                     if (isSame1==false && isSame2)
                     {
                         AngleModel model1 = new AngleModel();
-                        model1.points.Add(Points[max2]);
-                        model1.points.Add(Points[max1]);
+                        model1.points.Add(Points[next]);
+                        model1.points.Add(Points[prev]);
                         model1.points.Add(Points[i]);
                         EquiangularGroup2.Add(model1);
                         graph.GraphSkill = GraphUse.GraphType.等腰直角三角形;
@@ -208,8 +208,8 @@ public class GraphSkillUse : MonoBehaviour
                     else if (isSame1 && isSame2==false)
                     {
                         AngleModel model1 = new AngleModel();
-                        model1.points.Add(Points[max1]);
-                        model1.points.Add(Points[max2]);
+                        model1.points.Add(Points[prev]);
+                        model1.points.Add(Points[next]);
                         model1.points.Add(Points[i]);
                         EquiangularGroup2.Add(model1);
                         graph.GraphSkill = GraphUse.GraphType.等腰直角三角形;
@@ -220,9 +220,9 @@ public class GraphSkillUse : MonoBehaviour
                     {
                         
                         AngleModel model2 = new AngleModel();
-                        model2.points.Add(Points[max1]);
+                        model2.points.Add(Points[prev]);
                         model2.points.Add(Points[i]);
-                        model2.points.Add(Points[max2]);
+                        model2.points.Add(Points[next]);
                         EquiangularGroup.Add(model2);
                         graph.GraphSkill = GraphUse.GraphType.等腰直角三角形;
                     }
@@ -232,11 +232,11 @@ public class GraphSkillUse : MonoBehaviour
                     foreach (var item in EventLines)
                     {
                         LineButtonUse line = item.GetComponent<LineButtonUse>();
-                        if(line.Points.Contains(Points[max1].transform) && line.Points.Contains(Points[i].transform))
+                        if(line.Points.Contains(Points[prev].transform) && line.Points.Contains(Points[i].transform))
                         {
                             haveAngleLine1 = true;
                         }
-                        if (line.Points.Contains(Points[max2].transform) && line.Points.Contains(Points[i].transform))
+                        if (line.Points.Contains(Points[next].transform) && line.Points.Contains(Points[i].transform))
                         {
                             haveAngleLine2 = true;
                         }
@@ -253,7 +253,7 @@ public class GraphSkillUse : MonoBehaviour
                     foreach (var item in Lines)
                     {
                         LineUse line = item.GetComponent<LineUse>();
-                        if (line.Points.Contains(Points[max1].transform) && line.Points.Contains(Points[i].transform))
+                        if (line.Points.Contains(Points[prev].transform) && line.Points.Contains(Points[i].transform))
                         {
                             if (haveAngleLine1==false)
                             {
@@ -267,7 +267,7 @@ public class GraphSkillUse : MonoBehaviour
                             // A line matching the first leg is not tested against the second leg.
                             continue;
                         }
-                        if (line.Points.Contains(Points[max2].transform) && line.Points.Contains(Points[i].transform))
+                        if (line.Points.Contains(Points[next].transform) && line.Points.Contains(Points[i].transform))
                         {
                             if (haveAngleLine2 == false)
                             {
@@ -302,20 +302,20 @@ public class GraphSkillUse : MonoBehaviour
                 {
                     if(pointList.Contains(Points[i])==false)
                     {
-                        int max1 = i - 1;
-                        int max2 = i + 1;
+                        int prev = i - 1;
+                        int next = i + 1;
                         if (i == 0)
                         {
-                            max1 = Points.Count - 1;
+                            prev = Points.Count - 1;
                         }
                         if (i == Points.Count - 1)
                         {
-                            max2 = 0;
+                            next = 0;
                         }
                         AngleModel model = new AngleModel();
-                        model.points.Add(Points[max1]);
+                        model.points.Add(Points[prev]);
                         model.points.Add(Points[i]);
-                        model.points.Add(Points[max2]);
+                        model.points.Add(Points[next]);
                         EquiangularGroup.Add(model);
                     }                    
                 }
@@ -329,13 +329,13 @@ public class GraphSkillUse : MonoBehaviour
                 foreach (var item in Lines)
                 {
                     LineUse line = item.GetComponent<LineUse>();
-                    Vector2 origin = line.Points[0].localPosition - line.Points[1].localPosition;
+                    Vector2 lineDir = line.Points[0].localPosition - line.Points[1].localPosition;
                     bool repeat = false;
                     foreach (var item1 in EventLines)
                     {
                         LineButtonUse line1 = item1.GetComponent<LineButtonUse>();
-                        Vector2 origin1 = line1.Points[0].localPosition - line1.Points[1].localPosition;
-                        float angle = Vector2.Angle(origin, origin1);
+                        Vector2 buttonDir = line1.Points[0].localPosition - line1.Points[1].localPosition;
+                        float angle = Vector2.Angle(lineDir, buttonDir);
                         // An existing edge button counts as covering a line when the two are
                         // parallel within 1 degree in either direction. Lines that are not covered
                         // become rotation targets.
@@ -367,25 +367,25 @@ public class GraphSkillUse : MonoBehaviour
             }
             for (int i = 0; i < Points.Count; i++)
             {
-                int max1 = i - 1;
-                int max2 = i + 1;
+                int prev = i - 1;
+                int next = i + 1;
                 if (i == 0)
                 {
-                    max1 = Points.Count - 1;
+                    prev = Points.Count - 1;
                 }
                 if (i == Points.Count - 1)
                 {
-                    max2 = 0;
+                    next = 0;
                 }
-                Vector2 dir1 = Points[max1].transform.localPosition-Points[i].transform.localPosition;
-                Vector2 dir2 = Points[max2].transform.localPosition - Points[i].transform.localPosition;
+                Vector2 dir1 = Points[prev].transform.localPosition-Points[i].transform.localPosition;
+                Vector2 dir2 = Points[next].transform.localPosition - Points[i].transform.localPosition;
                 float angle = Vector2.Angle(dir1, dir2);
                 if (Mathf.Abs(angle - 90) < 1)
                 {
                     AngleModel model = new AngleModel();
-                    model.points.Add(Points[max1]);
+                    model.points.Add(Points[prev]);
                     model.points.Add(Points[i]);
-                    model.points.Add(Points[max2]);
+                    model.points.Add(Points[next]);
                     EquiangularGroup.Add(model);
                     graph.GraphSkill = GraphUse.GraphType.直角三角形;
                     break;
@@ -402,7 +402,7 @@ public class GraphSkillUse : MonoBehaviour
                 foreach (var item in Lines)
                 {
                     LineUse line = item.GetComponent<LineUse>();
-                    Vector2 origin = line.Points[0].localPosition - line.Points[1].localPosition;
+                    Vector2 lineDir = line.Points[0].localPosition - line.Points[1].localPosition;
                     // Only the first edge button is compared (every branch breaks). 1 means the
                     // same edge, 2 means the opposite edge, 3 means an adjacent edge. Adjacent
                     // edges go to the front so the first rotation has a shared pivot vertex.
@@ -452,20 +452,20 @@ public class GraphSkillUse : MonoBehaviour
                 {
                     if (pointList.Contains(Points[i]) == false)
                     {
-                        int max1 = i - 1;
-                        int max2 = i + 1;
+                        int prev = i - 1;
+                        int next = i + 1;
                         if (i == 0)
                         {
-                            max1 = Points.Count - 1;
+                            prev = Points.Count - 1;
                         }
                         if (i == Points.Count - 1)
                         {
-                            max2 = 0;
+                            next = 0;
                         }
                         AngleModel model = new AngleModel();
-                        model.points.Add(Points[max1]);
+                        model.points.Add(Points[prev]);
                         model.points.Add(Points[i]);
-                        model.points.Add(Points[max2]);
+                        model.points.Add(Points[next]);
                         EquiangularGroup.Add(model);
                     }
                 }
@@ -484,7 +484,7 @@ public class GraphSkillUse : MonoBehaviour
     //等腰三角形
     void IsoscelesTriangleSkill()
     {
-        bool code = false;
+        bool debugLog = false;
         List<GameObject> edges = EventLines;
         List<GameObject> angles = EventAngle;
         //复制品使用可选择结果
@@ -566,7 +566,7 @@ public class GraphSkillUse : MonoBehaviour
                         // pair.
                         if (solveEdge && !solveEdge2)
                         {
-                            if(code)Debug.Log("=====add angle====1===="+name);
+                            if(debugLog)Debug.Log("=====add angle====1===="+name);
                             EquiangularGroup.Add(model2);
                             
                             graph.GraphSkill = GraphUse.GraphType.等腰三角形;
@@ -574,7 +574,7 @@ public class GraphSkillUse : MonoBehaviour
                         }
                         if (!solveEdge && solveEdge2)
                         {
-                            if (code) Debug.Log("=====add angle====2====" + name);
+                            if (debugLog) Debug.Log("=====add angle====2====" + name);
                             EquiangularGroup.Add(model1);
                             
                             graph.GraphSkill = GraphUse.GraphType.等腰三角形;
@@ -652,7 +652,7 @@ public class GraphSkillUse : MonoBehaviour
                         }
                         if (!solveLine && solveLine2)
                         {
-                            if (code) Debug.Log("=========17===========" + name);
+                            if (debugLog) Debug.Log("=========17===========" + name);
                             EquilateralGroup.Add(originObj);
                             
                             graph.GraphSkill = GraphUse.GraphType.等腰三角形;
@@ -660,7 +660,7 @@ public class GraphSkillUse : MonoBehaviour
                         }
                         if (solveLine && !solveLine2)
                         {
-                            if (code) Debug.Log("==========18==========" + name);
+                            if (debugLog) Debug.Log("==========18==========" + name);
                             EquilateralGroup.Add(originObj2);
                             
                             graph.GraphSkill = GraphUse.GraphType.等腰三角形;
@@ -741,11 +741,11 @@ public class GraphSkillUse : MonoBehaviour
                                 LineUse line1 = item.GetComponent<LineUse>();
                                 if (targetAngle1.IsAngleEdge(line1.Points[0].gameObject, line1.Points[1].gameObject))
                                 {
-                                    if (code) Debug.Log("=========20===========" + name);
+                                    if (debugLog) Debug.Log("=========20===========" + name);
                                     EquilateralGroup.Add(item);
                                 }
                             }
-                            if (code) Debug.Log("=========220===========" + name);
+                            if (debugLog) Debug.Log("=========220===========" + name);
                             graph.GraphSkill = GraphUse.GraphType.等腰三角形;
                             return;
                         }
@@ -814,7 +814,7 @@ public class GraphSkillUse : MonoBehaviour
                             }
                             if (solveEdge && !solveEdge2)
                             {
-                                if (code) Debug.Log("=====add angle====1=1===" + name);
+                                if (debugLog) Debug.Log("=====add angle====1=1===" + name);
                                 EquiangularGroup.Add(model2);
 
                                 graph.GraphSkill = GraphUse.GraphType.等腰三角形;
@@ -822,7 +822,7 @@ public class GraphSkillUse : MonoBehaviour
                             }
                             if (!solveEdge && solveEdge2)
                             {
-                                if (code) Debug.Log("=====add angle====2==1==" + name);
+                                if (debugLog) Debug.Log("=====add angle====2==1==" + name);
                                 EquiangularGroup.Add(model1);
                                 graph.GraphSkill = GraphUse.GraphType.等腰三角形;
                                 return;
@@ -843,14 +843,14 @@ public class GraphSkillUse : MonoBehaviour
             // dir runs from the circle object to the point. After the -90 offset, 0 degrees means
             // straight up, matching how the edge buttons are rotated.
             Vector3 dir = item.transform.localPosition - Lines[0].transform.localPosition;
-            GameObject point1 = Lines[0].GetComponent<CircleUse>().CenterPoint;
+            GameObject center = Lines[0].GetComponent<CircleUse>().CenterPoint;
             bool seekLine = false;
             // Inactive points, and points not joined to the centre by a line, are skipped.
             if (item.activeSelf)
             {
                 foreach (var item1 in UsualPanelUse.Instance.gameObject.GetComponentsInChildren<LineUse>())
                 {
-                    if (item1.Points.Contains(item.transform) && item1.Points.Contains(point1.transform))
+                    if (item1.Points.Contains(item.transform) && item1.Points.Contains(center.transform))
                     {
                         seekLine = true;
                         break;
@@ -883,7 +883,7 @@ public class GraphSkillUse : MonoBehaviour
                 foreach (var item1 in EventLines)
                 {
                     LineButtonUse line1 = item1.GetComponent<LineButtonUse>();
-                    if (line1.Points.Contains(item.transform) && line1.Points.Contains(point1.transform))
+                    if (line1.Points.Contains(item.transform) && line1.Points.Contains(center.transform))
                     {
                         //设置组别
                         line1.IsSameGroup(origin);
@@ -894,19 +894,19 @@ public class GraphSkillUse : MonoBehaviour
                 if (haveRadiusEdge == false)
                 {
                     //实例区间边线
-                    GameObject clone = Instantiate(Resources.Load<GameObject>("LineButton"), UsualPanelUse.Instance.transform.parent.GetComponent<StageManager>().LineButton) as GameObject;
+                    GameObject clone = Instantiate(Resources.Load<GameObject>("LineButton"), UsualPanelUse.Instance.transform.parent.GetComponent<StageManager>().LineButton);
                     clone.name = "lineButton" + UnityEngine.Random.Range(0, 10000);
                     // The new button sits at the midpoint between the point and the centre.
-                    clone.transform.localPosition = new Vector3((item.transform.localPosition.x + (point1.transform as RectTransform).localPosition.x) * 0.5f, (item.transform.localPosition.y + (point1.transform as RectTransform).localPosition.y) * 0.5f, 0);
+                    clone.transform.localPosition = new Vector3((item.transform.localPosition.x + (center.transform as RectTransform).localPosition.x) * 0.5f, (item.transform.localPosition.y + (center.transform as RectTransform).localPosition.y) * 0.5f, 0);
                     RectTransform rt = clone.transform as RectTransform;
                     rt.localEulerAngles = new Vector3(0, 0, angle);
                     Vector2 size = rt.sizeDelta;
                     size.x = 60f;
-                    size.y = Vector2.Distance(item.transform.localPosition, (point1.transform as RectTransform).localPosition) - 40;
+                    size.y = Vector2.Distance(item.transform.localPosition, (center.transform as RectTransform).localPosition) - 40;
                     rt.sizeDelta = size;
                     LineButtonUse line = clone.GetComponent<LineButtonUse>();
                     line.Points.Add(item.transform);
-                    line.Points.Add(point1.transform);
+                    line.Points.Add(center.transform);
                     if (line.EdgeGroup.Count == 0)
                     {
                         line.EdgeGroup.Add("groupEdge" + line.Points[0].name + line.Points[1].name);
@@ -949,7 +949,7 @@ public class GraphSkillUse : MonoBehaviour
         while (t < 1)
         {
             // The step uses fixedDeltaTime with WaitForFixedUpdate, so the move takes a fixed
-            // number of physics steps. At speed 2 and a 0.02 s step that is 25 steps.
+            // number of physics steps. At speed 4 and a 0.02 s step that is 13 steps.
             t += Time.fixedDeltaTime * speed;
             for (int i = 0; i < angleList.Count; i++)
             {
@@ -981,13 +981,13 @@ public class GraphSkillUse : MonoBehaviour
         // EquilateralGroup must hold at least index+1 entries; PlaySkill calls this with index 0
         // for the rhombus with no count check.
         GameObject target = EquilateralGroup[index];
-        LineUse target1 = target.GetComponent<LineUse>();
+        LineUse targetLine = target.GetComponent<LineUse>();
 		// With no origin given, the last edge in Lines that matches an existing edge button
 		// touching the target is used. Later matches overwrite earlier ones.
 		if (origin == null) {
 			foreach (var item in EventLines) {
 				LineButtonUse line = item.GetComponent<LineButtonUse> ();
-				if (line.Points.Contains (target1.Points [0]) || line.Points.Contains (target1.Points [1])) {
+				if (line.Points.Contains (targetLine.Points [0]) || line.Points.Contains (targetLine.Points [1])) {
 					foreach (var item1 in Lines) {
 						LineUse line1 = item1.GetComponent<LineUse> ();
 						if (line1.Points.Contains (line.Points [0]) && line1.Points.Contains (line.Points [1])) {
@@ -1000,13 +1000,13 @@ public class GraphSkillUse : MonoBehaviour
 		else 
 		{
 			//确认origin是否有效，无效则更正to最后一条与target有相同点的图形
-			LineUse origin1 = origin.GetComponent<LineUse> ();
+			LineUse originLine = origin.GetComponent<LineUse> ();
 			// A passed origin that shares no vertex with the target cannot act as the pivot edge,
 			// so it is replaced by the same search used when no origin is given.
-			if (!origin1.Points.Contains (target1.Points [0]) && !origin1.Points.Contains (target1.Points [1])) {
+			if (!originLine.Points.Contains (targetLine.Points [0]) && !originLine.Points.Contains (targetLine.Points [1])) {
 				foreach (var item in EventLines) {
 					LineButtonUse line = item.GetComponent<LineButtonUse> ();
-					if (line.Points.Contains (target1.Points [0]) || line.Points.Contains (target1.Points [1])) {
+					if (line.Points.Contains (targetLine.Points [0]) || line.Points.Contains (targetLine.Points [1])) {
 						foreach (var item1 in Lines) {
 							LineUse line1 = item1.GetComponent<LineUse> ();
 							if (line1.Points.Contains (line.Points [0]) && line1.Points.Contains (line.Points [1])) {
@@ -1159,7 +1159,7 @@ public class GraphSkillUse : MonoBehaviour
         GameObject point1 = target0.GetComponent<LineUse>().Points[0].gameObject;
         GameObject point2 = target0.GetComponent<LineUse>().Points[1].gameObject;
         //回传目标边线
-        GameObject target = Instantiate(Resources.Load<GameObject>("LineButton"), UsualPanelUse.Instance.transform.parent.GetComponent<StageManager>().LineButton) as GameObject;
+        GameObject target = Instantiate(Resources.Load<GameObject>("LineButton"), UsualPanelUse.Instance.transform.parent.GetComponent<StageManager>().LineButton);
         target.name = "lineButton" + UnityEngine.Random.Range(0, 10000);
         target.transform.localPosition = origin.transform.localPosition;
         target.transform.rotation = Quaternion.AngleAxis(angle1, Vector3.forward);
@@ -1226,8 +1226,8 @@ public class GraphSkillUse : MonoBehaviour
     //计算两点差旋转角度
     float GetTwoPointAngle(GameObject p1, GameObject p2)
     {
-        Vector3 dir2 = p1.transform.localPosition - p2.transform.localPosition;
-        float radian = Mathf.Atan2(dir2.y, dir2.x);
+        Vector3 dir = p1.transform.localPosition - p2.transform.localPosition;
+        float radian = Mathf.Atan2(dir.y, dir.x);
         float angle = radian * Mathf.Rad2Deg;
         // Atan2 gives 0 along +x. Subtracting 90 and wrapping gives 0 to 360 with 0 meaning +y;
         // for example, a direction pointing straight down gives -90-90=-180, wrapped to 180.
@@ -1330,13 +1330,13 @@ public class GraphSkillUse : MonoBehaviour
             LineUse l = item.GetComponent<LineUse>();
             GameObject effect = Instantiate(Resources.Load("Effect/edgeGroupEffect"), transform.parent) as GameObject;
             effect.transform.localScale = Vector3.one;
-            effect.GetComponent<EdgeGroupEffectUse>().ShowEffect2(l.Points[0], l.Points[1], transform.localPosition);
+            effect.GetComponent<EdgeGroupEffectUse>().ShowLineEffect(l.Points[0], l.Points[1], transform.localPosition);
             effectList.Add(effect);
         }
-        LineUse origin1 = origin.GetComponent<LineUse>();
+        LineUse originLine = origin.GetComponent<LineUse>();
         GameObject effect1 = Instantiate(Resources.Load("Effect/edgeGroupEffect"), transform.parent) as GameObject;
         effect1.transform.localScale = Vector3.one;
-        effect1.GetComponent<EdgeGroupEffectUse>().ShowEffect2(origin1.Points[0], origin1.Points[1], transform.localPosition);
+        effect1.GetComponent<EdgeGroupEffectUse>().ShowLineEffect(originLine.Points[0], originLine.Points[1], transform.localPosition);
         effectList.Add(effect1);
     }
     //显示角移动特效
@@ -1344,14 +1344,14 @@ public class GraphSkillUse : MonoBehaviour
     {
         GameObject effect = Instantiate(Resources.Load("Effect/edgeGroupEffect"), transform.parent) as GameObject;
         effect.transform.localScale = Vector3.one;
-        effect.GetComponent<EdgeGroupEffectUse>().ShowEffect3(originPos, targetPos, transform.localPosition);
+        effect.GetComponent<EdgeGroupEffectUse>().ShowAngleEffect(originPos, targetPos, transform.localPosition);
     }
     //显示垂直解特效
     public void ShowGroupAngleEffect(Vector2 originPos,Vector2 centerPos)
     {
         GameObject effect = Instantiate(Resources.Load("Effect/edgeGroupEffect"), transform.parent) as GameObject;
         effect.transform.localScale = Vector3.one;
-        effect.GetComponent<EdgeGroupEffectUse>().ShowEffect4(originPos, transform.localPosition);
+        effect.GetComponent<EdgeGroupEffectUse>().ShowCenterEffect(originPos, transform.localPosition);
     }
     //显示组内特效
     public void ShowChooseAngleEffect()
@@ -1366,7 +1366,7 @@ public class GraphSkillUse : MonoBehaviour
         {
             GameObject effect = Instantiate(Resources.Load("Effect/edgeGroupEffect"), transform.parent) as GameObject;
             effect.transform.localScale = Vector3.one;
-            effect.GetComponent<EdgeGroupEffectUse>().ShowEffect4(item.transform.localPosition, transform.localPosition);
+            effect.GetComponent<EdgeGroupEffectUse>().ShowCenterEffect(item.transform.localPosition, transform.localPosition);
             effectList.Add(effect);
         }
     }
@@ -1386,7 +1386,7 @@ public class GraphSkillUse : MonoBehaviour
             GameObject effect = Instantiate(Resources.Load("Effect/edgeGroupEffect"), UsualPanelUse.Instance.transform) as GameObject;
             effect.transform.localScale = Vector3.one;
             Vector2 pos = UsualPanelUse.Instance.transform.worldToLocalMatrix.MultiplyPoint(item.transform.GetChild(0).position);
-            effect.GetComponent<EdgeGroupEffectUse>().ShowEffect4(pos, transform.localPosition);
+            effect.GetComponent<EdgeGroupEffectUse>().ShowCenterEffect(pos, transform.localPosition);
             effectList.Add(effect);
         }
     }
