@@ -279,7 +279,7 @@ public class AngleUse : MonoBehaviour
         block.transform.parent = UsualPanelUse.Instance.transform.parent.GetComponent<StageManager>().Line;
         block.transform.localScale = Vector3.one;
         block.transform.localPosition = Vector3.zero;
-        RectTransform blockRT = block.AddComponent<RectTransform>();
+        block.AddComponent<RectTransform>();
         GraphBlock gb = block.AddComponent<GraphBlock>();
         gb.SetPoints(points, color);
         return block;
@@ -392,15 +392,15 @@ public class AngleUse : MonoBehaviour
             // them changes the whole group.
             this.AngleGroup = useGroup;
             gameObject.GetComponent<Image>().color = img.color;
-            AngleUse[] dragUses = UsualPanelUse.Instance.transform.GetComponentsInChildren<AngleUse>();
-            foreach (AngleUse dragUse1 in dragUses)
+            AngleUse[] allAngles = UsualPanelUse.Instance.transform.GetComponentsInChildren<AngleUse>();
+            foreach (AngleUse other in allAngles)
             {
-                if (dragUse1.gameObject != gameObject)
+                if (other.gameObject != gameObject)
                 {
-                    if (dragUse1.AngleGroup.Contains(hitGroup))
+                    if (other.AngleGroup.Contains(hitGroup))
                     {
-                        dragUse1.AngleGroup = useGroup;
-                        dragUse1.gameObject.GetComponent<Image>().color = img.color;
+                        other.AngleGroup = useGroup;
+                        other.gameObject.GetComponent<Image>().color = img.color;
                     }
                 }
             }
@@ -500,7 +500,7 @@ public class AngleUse : MonoBehaviour
         }
 
         Vector2 p1Dir = (Points[0] as RectTransform).anchoredPosition - (Points[1] as RectTransform).anchoredPosition;
-        Vector2 p2Dir = (Points[2] as RectTransform).anchoredPosition - (Points[1] as RectTransform).anchoredPosition;
+        Vector2 p3Dir = (Points[2] as RectTransform).anchoredPosition - (Points[1] as RectTransform).anchoredPosition;
         GameObject diagonalP1 = null;
         GameObject diagonalP3 = null;
         if (line1.Points.Count > 2 && line1.Points.Contains(Points[0]))
@@ -533,7 +533,7 @@ public class AngleUse : MonoBehaviour
                 {
                     Vector2 t1P1Dir = (t as RectTransform).anchoredPosition - (Points[1] as RectTransform).anchoredPosition;
                     float defConnect = (line2.transform as RectTransform).sizeDelta.y - Vector2.Distance(t.transform.localPosition, line2.transform.localPosition);
-                    float angle = Vector2.Angle(p2Dir, t1P1Dir);
+                    float angle = Vector2.Angle(p3Dir, t1P1Dir);
                     if ((Mathf.Abs(angle - 180f) < 1f) && defConnect >= 0)
                     {
                         diagonalP3 = t.gameObject;
@@ -684,13 +684,13 @@ public class AngleUse : MonoBehaviour
             angleMask.transform.localPosition = p2.transform.localPosition;
             angleMask.transform.localScale = Vector2.one;
             angleMask.transform.localEulerAngles = new Vector3(0f, 0f, leftAngle + 180f);
-            Image m_image = angleMask.GetComponent<Image>();
-            m_image.fillAmount = smallAngle / 360f;
+            Image img = angleMask.GetComponent<Image>();
+            img.fillAmount = smallAngle / 360f;
             // The resting colour: this angle may still show its chosen highlight (alpha + 1).
-            m_image.color = color;
+            img.color = color;
             // The new marker copies this angle's fillAmount, overriding the computed smallAngle,
             // so an opposite angle shows the same size as its source.
-            m_image.fillAmount = GetComponent<Image>().fillAmount;
+            img.fillAmount = GetComponent<Image>().fillAmount;
             float angle = GetComponent<Image>().fillAmount * 360f;
             // The pie is pushed 12 units outward along its bisector to sit off the vertex.
             float pieAngle = rtAngleMask.localEulerAngles.z + 180f - 90f - angle * 0.5f;
@@ -735,9 +735,9 @@ public class AngleUse : MonoBehaviour
         if (p1.transform == Points[1] || p2.transform == Points[1]) return false;
         Vector2 p1Dir = (p1.transform.localPosition - Points[1].localPosition);
         Vector2 p2Dir = (p2.transform.localPosition - Points[1].localPosition);
-        Vector2 vertex1 = (Points[0].localPosition - Points[1].localPosition);
-        Vector2 vertex2 = (Points[2].localPosition - Points[1].localPosition);
-        if ((Vector2.Angle(p1Dir, vertex1) < 1f && Vector2.Angle(p2Dir, vertex2) < 1f) || (Vector2.Angle(p2Dir, vertex1) < 1f && Vector2.Angle(p1Dir, vertex2) < 1f))
+        Vector2 arm1 = (Points[0].localPosition - Points[1].localPosition);
+        Vector2 arm2 = (Points[2].localPosition - Points[1].localPosition);
+        if ((Vector2.Angle(p1Dir, arm1) < 1f && Vector2.Angle(p2Dir, arm2) < 1f) || (Vector2.Angle(p2Dir, arm1) < 1f && Vector2.Angle(p1Dir, arm2) < 1f))
         {
             return true;
         }

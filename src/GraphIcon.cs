@@ -76,7 +76,7 @@ public class GraphIcon : MonoBehaviour, IPointerClickHandler
             _block.transform.localScale = Vector3.zero;
         else _block.transform.localScale = Vector3.one;
         _block.transform.localPosition = Vector3.zero;
-        RectTransform rect = _block.AddComponent<RectTransform>();
+        _block.AddComponent<RectTransform>();
 
         GraphBlock graphBlock = _block.AddComponent<GraphBlock>();
         graphBlock.SetPoints(_Points, Color.white);

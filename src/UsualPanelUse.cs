@@ -716,15 +716,15 @@ public class UsualPanelUse : MonoBehaviour
 
     public GameObject CheckGraph()
     {
-        GameObject temp = null;
+        GameObject newGraph = null;
         // A shape is created only when the trace had no error, has 3 or more points, matches no
         // existing graph, and every side lies on a line. CheckResult returns true both for fewer
         // than 3 points and for a duplicate.
         if (!hasWrong && !CheckResult() && CheckLineIncludePoint())
         {
-            temp = Instantiate(Resources.Load<GameObject>("Graph"), transform.Find("Graph"));
-            temp.name = "graph" + Time.time;
-            RectTransform graph = temp.transform as RectTransform;
+            newGraph = Instantiate(Resources.Load<GameObject>("Graph"), transform.Find("Graph"));
+            newGraph.name = "graph" + Time.time;
+            RectTransform graph = newGraph.transform as RectTransform;
             Vector2 center = Vector2.zero;
             if (ChoosePoints.Count == 3)
             {
@@ -745,18 +745,18 @@ public class UsualPanelUse : MonoBehaviour
                 center = geometryAlgorithm.Inter(mid1, mid2, mid3, mid4);
             }
             graph.anchoredPosition = center;            
-            GraphUse gs = temp.GetComponent<GraphUse>();
+            GraphUse gs = newGraph.GetComponent<GraphUse>();
             gs.AddGrapSkill();
             gs.AddPoint(ChoosePoints);
             LineButtonUse[] buttons = GetComponentsInChildren<LineButtonUse>();
             gs.CheckGraphLineButton(buttons);
-            AngleUse[] angle = GetComponentsInChildren<AngleUse>();
-            gs.CheckGraphAngle(angle);
+            AngleUse[] angles = GetComponentsInChildren<AngleUse>();
+            gs.CheckGraphAngle(angles);
 
             // The type is parsed back from the enum's own name, so the result is 三角形 for 3 points
             // and 四边形 otherwise.
             gs.MyType = (GraphUse.GraphType)Enum.Parse(typeof(GraphUse.GraphType), ChoosePoints.Count == 3 ? GraphUse.GraphType.三角形.ToString() : GraphUse.GraphType.四边形.ToString(), true);
-            ActiveGraph(temp);
+            ActiveGraph(newGraph);
             AudioManager.Instance.Play(DefineModel.AudioType.成功音效);
         }
         if (ParallelAngleLines)
@@ -783,7 +783,7 @@ public class UsualPanelUse : MonoBehaviour
         hasWrong = false;
         _dragEnd = false;
 
-        return temp;
+        return newGraph;
     }
 
     private bool CheckResult()
@@ -792,7 +792,6 @@ public class UsualPanelUse : MonoBehaviour
         {
             return true;
         }
-        List<GraphUse> DragGraph = new List<GraphUse>();
         foreach (var item in GetComponentsInChildren<GraphUse>(true))
         {
             if (item.CheckPoints(ChoosePoints))
