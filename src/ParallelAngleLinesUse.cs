@@ -148,13 +148,13 @@ public class ParallelAngleLinesUse : MonoBehaviour {
 				// and 2-0.
 				for (int i = 0; i < item.Line.Count; i++) 
 				{
-					int val = i+1;
-					if (val == item.Line.Count)
+					int next = i+1;
+					if (next == item.Line.Count)
 					{
-						val = 0;
+						next = 0;
 					}
-					GameObject val_2 = item.Line[val];
-					item.Line[i].GetComponent<ParallelLinesUse>().Active(val_2);
+					GameObject nextLine = item.Line[next];
+					item.Line[i].GetComponent<ParallelLinesUse>().Active(nextLine);
 				}
 			}
 		}

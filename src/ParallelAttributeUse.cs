@@ -26,7 +26,7 @@ public class ParallelAttributeUse : MonoBehaviour {
 	public bool CheckCrossLineAngle(GameObject crossLineObj)
 	{
 		//重复此线
-		bool def = false;
+		bool hasCrossAngle = false;
 		// Picking the same crossing line again keeps the current state and reports success.
 		if (_crossParallelLine == crossLineObj)
 		{
@@ -46,26 +46,26 @@ public class ParallelAttributeUse : MonoBehaviour {
 		}
 		if (_crossLineAngleList.Count>0)
 		{
-			def = true;
+			hasCrossAngle = true;
 			CrossLineClear();
 			_crossParallelLine = crossLineObj;
 		}
 		// Maps every other line that shares a point with the crossing line to that shared point; a
 		// line sharing two points keeps the last one.
-		foreach (var item_1 in GetComponentsInChildren<LineUse>())
+		foreach (var line in GetComponentsInChildren<LineUse>())
 		{
-			if (item_1 != crossLine)
+			if (line != crossLine)
 			{
-				foreach (var item_2 in crossLine.Points)
+				foreach (var point in crossLine.Points)
 				{
-					if (item_1.Points.Contains(item_2))
+					if (line.Points.Contains(point))
 					{
-						_crossLineDic[item_1.gameObject] = item_2.gameObject;
+						_crossLineDic[line.gameObject] = point.gameObject;
 					}
 				}
 			}
 		}
-		return def;
+		return hasCrossAngle;
 	}
 
 	public bool ClickInCrossAngle(GameObject angle)
@@ -249,16 +249,16 @@ public class ParallelAttributeUse : MonoBehaviour {
 			if (_parallelLine.GetComponent<LineUse>().IsParallelLine(_magneticLine))
 			{
 				//同样角（配合角）
-				GameObject val =  ThreePointAngle(anglePoint_0, imgCrossPoint, anglePoint_1);
-				AngleUse angle =val.GetComponent<AngleUse>();
+				GameObject angleObj =  ThreePointAngle(anglePoint_0, imgCrossPoint, anglePoint_1);
+				AngleUse angle =angleObj.GetComponent<AngleUse>();
 				angle.SetSameGroup(_crossAngle);
 			} else
 			{
 				if (ExitAngle(anglePoint_0, imgCrossPoint, anglePoint_1))
 				{
 					//是否相同，是则连线
-					GameObject val = ThreePointAngle(anglePoint_0, imgCrossPoint, anglePoint_1);
-					AngleUse angle = val.GetComponent<AngleUse>();
+					GameObject angleObj = ThreePointAngle(anglePoint_0, imgCrossPoint, anglePoint_1);
+					AngleUse angle = angleObj.GetComponent<AngleUse>();
 					if(angle.IsSameGroup(_crossAngle) || angle.MyType == AngleUse.AngleType.Other)
 					{
 						CreateParallelLine(_parallelLine, _magneticLine);
@@ -333,8 +333,8 @@ public class ParallelAttributeUse : MonoBehaviour {
 		string parallelKey = "parallelFlag" + Time.time.ToString();
 		Color color = new Color(Random.Range(0, 254.0f) / 255, Random.Range(0, 254.0f) / 255, Random.Range(0, 254.0f) / 255,1);
 
-		GameObject p1 = CreateParalleFlag(line1, parallelKey, val, color);
-		GameObject p2 = CreateParalleFlag(line2, parallelKey, val, color);
+		CreateParalleFlag(line1, parallelKey, val, color);
+		CreateParalleFlag(line2, parallelKey, val, color);
 
 		//创新线段后，通过角检测能否新的平行角和平行线
 		foreach (var graphUse in transform.GetComponentsInChildren<GraphUse>())

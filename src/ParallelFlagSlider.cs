@@ -19,7 +19,7 @@ public class ParallelFlagSlider : Slider {
 			return;
 		}
 		GameObject SelectFlag = UsualPanelUse.Instance.SelectParallelLineFlag;
-		string ParallelGroup = SelectFlag.GetComponent<ParallelFlagSlider>().ParallelGroup;
+		string selectGroup = SelectFlag.GetComponent<ParallelFlagSlider>().ParallelGroup;
 
 		// Every flag that moves is merged on its own line, not just the dragged one.
 		Line.GetComponent<LineUse>().MergeFlag(gameObject);
@@ -33,7 +33,7 @@ public class ParallelFlagSlider : Slider {
 		ParallelFlagSlider[] parallelFlagSlider = UsualPanelUse.Instance.gameObject.GetComponentsInChildren<ParallelFlagSlider>();
 		foreach (var item in parallelFlagSlider)
 		{
-			if (item.ParallelGroup == ParallelGroup)
+			if (item.ParallelGroup == selectGroup)
 			{
 				if (item.gameObject != SelectFlag)
 				{

@@ -97,15 +97,15 @@ public class ParallelLinesUse : MonoBehaviour
     /// Recolours flags named after the given handle's parent or listing that name, copying the
     /// handle's own Image colour.
     /// </summary>
-    public void SetFlagColor(RectTransform line)
+    public void SetFlagColor(RectTransform handle)
     {
         var flagArray = GetComponentsInChildren<ParallelFlagUse>();
         foreach (ParallelFlagUse flag in flagArray)
         {
-            if (flag.gameObject.name == line.parent.name || flag.ParallelFlagList.Contains(line.parent.name))
+            if (flag.gameObject.name == handle.parent.name || flag.ParallelFlagList.Contains(handle.parent.name))
             {
                 Image sImage = flag.gameObject.GetComponent<Image>();
-                sImage.color = line.gameObject.GetComponent<Image>().color; ;
+                sImage.color = handle.gameObject.GetComponent<Image>().color;
             }
         }
     }
