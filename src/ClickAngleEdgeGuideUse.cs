@@ -312,12 +312,12 @@ public class ClickAngleEdgeGuideUse: GuideUse
         {
             return;
         }
-        GameObject temp = Instantiate(Resources.Load("Guide/guideClickTip"), MissionManager.Instance.transform.parent) as GameObject;
+        GameObject tip = Instantiate(Resources.Load("Guide/guideClickTip"), MissionManager.Instance.transform.parent) as GameObject;
         // The tip shows 150 units above the click point and is destroyed after one second.
-        temp.transform.localPosition = new Vector3(pos.x, pos.y + 150f, 0);
-        temp.transform.localScale = Vector3.one;
-        temp.GetComponent<Text>().fontSize = 100;
-        temp.GetComponent<Text>().text = "按一下！";
-        Destroy(temp, 1f);
+        tip.transform.localPosition = new Vector3(pos.x, pos.y + 150f, 0);
+        tip.transform.localScale = Vector3.one;
+        tip.GetComponent<Text>().fontSize = 100;
+        tip.GetComponent<Text>().text = "按一下！";
+        Destroy(tip, 1f);
     }
 }

@@ -237,14 +237,14 @@ public class ClickAngleGuideUse : GuideUse
         transform.GetChild(0).localScale = Vector3.zero;
         transform.GetChild(1).localScale = Vector3.one;
         GraphUse gu = go.GetComponent<GraphUse>();
-        AngleUse lu = go.GetComponent<AngleUse>();
+        AngleUse au = go.GetComponent<AngleUse>();
         if (gu != null)
         {
             gu.ClickGraph(false);
         }
-        if (lu != null)
+        if (au != null)
         {
-            lu.Click();
+            au.Click();
         }
         yield return new WaitForSeconds(0.5f);
         transform.GetChild(0).localScale = Vector3.one;
@@ -258,12 +258,12 @@ public class ClickAngleGuideUse : GuideUse
         {
             return;
         }
-        GameObject temp = Instantiate(Resources.Load("Guide/guideClickTip"), MissionManager.Instance.transform.parent) as GameObject;
+        GameObject tip = Instantiate(Resources.Load("Guide/guideClickTip"), MissionManager.Instance.transform.parent) as GameObject;
         // Tip placed 150 units above the target, destroyed after one second.
-        temp.transform.localPosition = new Vector3(pos.x, pos.y + 150f, 0);
-        temp.transform.localScale = Vector3.one;
-        temp.GetComponent<Text>().fontSize = 100;
-        temp.GetComponent<Text>().text = "按一下！";
-        Destroy(temp, 1f);
+        tip.transform.localPosition = new Vector3(pos.x, pos.y + 150f, 0);
+        tip.transform.localScale = Vector3.one;
+        tip.GetComponent<Text>().fontSize = 100;
+        tip.GetComponent<Text>().text = "按一下！";
+        Destroy(tip, 1f);
     }
 }

@@ -240,12 +240,12 @@ public class ClickEdgeGuideUse : GuideUse
         {
             return;
         }
-        GameObject temp = Instantiate(Resources.Load("Guide/guideClickTip"), MissionManager.Instance.transform.parent) as GameObject;
+        GameObject tip = Instantiate(Resources.Load("Guide/guideClickTip"), MissionManager.Instance.transform.parent) as GameObject;
         // The tip appears 150 units above the target and lasts one second.
-        temp.transform.localPosition = new Vector3(pos.x, pos.y + 150f, 0);
-        temp.transform.localScale = Vector3.one;
-        temp.GetComponent<UnityEngine.UI.Text>().fontSize = 100;
-        temp.GetComponent<UnityEngine.UI.Text>().text = "按一下！";
-        Destroy(temp, 1f);
+        tip.transform.localPosition = new Vector3(pos.x, pos.y + 150f, 0);
+        tip.transform.localScale = Vector3.one;
+        tip.GetComponent<UnityEngine.UI.Text>().fontSize = 100;
+        tip.GetComponent<UnityEngine.UI.Text>().text = "按一下！";
+        Destroy(tip, 1f);
     }
 }

@@ -51,8 +51,8 @@ public class DragGuideUse: GuideUse
             t += Time.fixedDeltaTime * speed;
             Vector3 position = Vector3.Lerp(pos, targetPos, t);
             transform.localPosition = position;
-            Vector3 position2 = Vector3.Lerp(originPos, movePos, t);
-            UsualPanelUse.Instance.transform.localPosition = position2;
+            Vector3 panelPos = Vector3.Lerp(originPos, movePos, t);
+            UsualPanelUse.Instance.transform.localPosition = panelPos;
             yield return new WaitForFixedUpdate();
         }
         transform.GetChild(0).localScale = Vector3.one;

@@ -53,15 +53,15 @@ public class GuideManager : MonoBehaviour {
 			guideDic = stageGuide2;
 		}
 
-		string path1 = string.Empty;
+		string path = string.Empty;
 
-		if( teachList.Contains( stage ) == false && guideDic.TryGetValue( stage, out path1 ) ) {
+		if( teachList.Contains( stage ) == false && guideDic.TryGetValue( stage, out path ) ) {
 			teach = true;
 			teachList.Add( stage );
 
 			CreateGuideUI();
 
-			GameObject obj =  Instantiate( Resources.Load( path1 ), UsualPanelUse.Instance.transform.parent ) as GameObject;
+			GameObject obj =  Instantiate( Resources.Load( path ), UsualPanelUse.Instance.transform.parent ) as GameObject;
 			curGuide = obj;
 			obj.transform.localPosition = Vector3.zero;
 			// Scaled to zero here; the guide object must scale itself in.
@@ -131,15 +131,15 @@ public class GuideManager : MonoBehaviour {
 
 	// 保存已经看过的引导
 	private void SaveGuideRecord() {
-		string tmp = string.Empty;
+		string record = string.Empty;
 		for( int i = 0; i < teachList.Count; ++i ) {
-			tmp += teachList[i];
+			record += teachList[i];
 			if( i != (teachList.Count - 1) ) {
-				tmp += "#";
+				record += "#";
 			}
 		}
 
-		PlayerPrefs.SetString( guideKey, tmp );
+		PlayerPrefs.SetString( guideKey, record );
 	}
 
 	/// <summary>
