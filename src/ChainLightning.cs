@@ -31,8 +31,6 @@ public class ChainLightning : MonoBehaviour {
 		Vector2 startPosition = startPos;
 		Vector2 endPositon = EndPos;
 
-		UnityAction endCall = end;
-
 		Vector2 moveNormalize = (EndPos - startPos);
 		moveNormalize.Normalize();
 
@@ -67,8 +65,8 @@ public class ChainLightning : MonoBehaviour {
 		TrailParticle.GetComponent<ParticleSystem>().Stop();
 
 		// The callback runs before the trail object is destroyed.
-		if(endCall != null)
-			endCall();
+		if(end != null)
+			end();
 		
 		Destroy(TrailParticle);
 	}

@@ -70,7 +70,6 @@ public class GameSceneManager : MonoBehaviour {
 
 	public List<UnityEngine.Object> PrefabList() {
 		// Throws if nothing was added for the current scene.
-		List<UnityEngine.Object> list = _prefabDic[_scene];
-		return list;
+		return _prefabDic[_scene];
 	}
 }

@@ -65,13 +65,11 @@ public class GeometryAlgorithm {
     /// 求三点重心
     /// </summary>
 	public Vector2 ThreePointCross(Vector2 p1, Vector2 p2, Vector2 p3) {
-		Vector2 inter = Vector2.zero;
 		Vector2 line1P1 = p1;
 		Vector2 line1P2 = new Vector2((p2.x + p3.x) * 0.5f, (p2.y + p3.y) * 0.5f);
 		Vector2 line2P1 = p2;
 		Vector2 line2P2 = new Vector2((p1.x + p3.x) * 0.5f, (p1.y + p3.y) * 0.5f);
-		inter = Inter(line1P1, line1P2, line2P1, line2P2);
-		return inter;
+		return Inter(line1P1, line1P2, line2P1, line2P2);
 	}
 
 	//求点p3 在line(p1,p2)上的投影
@@ -107,8 +105,8 @@ public class GeometryAlgorithm {
 		d1.Normalize();
 		d2.Normalize();
 		float cosAngle = Vector2.Dot(d1, d2);
-		float angle = Mathf.Acos(cosAngle) * 57.29578f;
-		float sinAngle = Mathf.Sin(angle * 0.017453292f);
+		float angle = Mathf.Acos(cosAngle) * Mathf.Rad2Deg;
+		float sinAngle = Mathf.Sin(angle * Mathf.Deg2Rad);
 		float dis = Vector2.Distance(pt1, pt3);
 		float dist = dis * sinAngle;
 		return dist;

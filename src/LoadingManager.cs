@@ -10,13 +10,13 @@ using UnityEngine.SceneManagement;
 public class LoadingManager : MonoBehaviour {
 
 	private LoadingUse _loading;
-	private AsyncOperation _scene;
+	private AsyncOperation _sceneLoad;
 	private Scene _loadingScene;
 
 	void Start() {
 		_loadingScene = SceneManager.GetActiveScene();
 		// Null when no target scene was set, which makes End throw.
-		_scene = GameSceneManager.Instance.Load();
+		_sceneLoad = GameSceneManager.Instance.Load();
 		_loading = transform.GetChild( 0 ).GetComponent<LoadingUse>();
 		StartCoroutine( _loading.LoadingMoveIn( Preload ) ); 
 	}
@@ -34,7 +34,7 @@ public class LoadingManager : MonoBehaviour {
 	}
 
 	private void End() {
-		_scene.allowSceneActivation = true;
+		_sceneLoad.allowSceneActivation = true;
 		StartCoroutine( _loading.LoadingMoveOut() );
 		StartCoroutine( RemoveLoading() );
 	}

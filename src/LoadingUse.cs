@@ -170,8 +170,7 @@ public class LoadingUse : MonoBehaviour
     {
         var target = obj.transform;
         var origin = target.localPosition;
-        var pointPos = pos;
-        var speed2 = speed;
+        var currentSpeed = speed;
 
         float t = 0;
         while (t < 1)
@@ -179,11 +178,11 @@ public class LoadingUse : MonoBehaviour
             // Group-3 panels drop to 75% speed for the last 20% of the path to ease into place.
             if (group3.Contains(obj) && t > 0.8f)
             {
-                speed2 = speed * 0.75f;
+                currentSpeed = speed * 0.75f;
             }
             // Lerp clamps t to 1, so overshooting on the final step still lands exactly on pos.
-            t += Time.fixedDeltaTime * speed2;
-            var position = Vector3.Lerp(origin, pointPos, t);
+            t += Time.fixedDeltaTime * currentSpeed;
+            var position = Vector3.Lerp(origin, pos, t);
             target.localPosition = position;
             yield return new WaitForFixedUpdate();
         }

@@ -24,8 +24,8 @@ public class ScenePreloading : MonoBehaviour
     {
         for (int i = 0; i < prefabList.Count; i++)
         {
-            Object gameobject = Resources.Load(prefabList[i]);
-            GameSceneManager.Instance.AddPrefab(gameobject);
+            Object prefab = Resources.Load(prefabList[i]);
+            GameSceneManager.Instance.AddPrefab(prefab);
         }
         // A fixed one-second wait runs after loading, whether or not anything loaded, before the
         // callback.
