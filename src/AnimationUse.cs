@@ -12,7 +12,7 @@ public class AnimationUse : MonoBehaviour
     }
 
     public AnimationType MyType = AnimationType.NoEffect;
-    GameObject TempGO;
+    GameObject chosenGraph;
 
     /// <summary>
     /// A star animation is created under a graph, so the graph's chosen lines stop taking taps
@@ -22,7 +22,7 @@ public class AnimationUse : MonoBehaviour
     {
         if (MyType == AnimationType.Star)
         {
-            TempGO = UsualPanelUse.Instance.ChooseGraph.GetComponent<GraphUse>().gameObject;
+            chosenGraph = UsualPanelUse.Instance.ChooseGraph.GetComponent<GraphUse>().gameObject;
             foreach (GameObject t in GetComponentInParent<GraphUse>().ChooseLines)
             {
                 t.GetComponent<Image>().raycastTarget = false;
@@ -45,8 +45,8 @@ public class AnimationUse : MonoBehaviour
 
     public void StarUse()
     {
-        TempGO.GetComponent<GraphUse>().ChangeIcon(GraphUse.GraphType.无, false);
-        TempGO = null;
+        chosenGraph.GetComponent<GraphUse>().ChangeIcon(GraphUse.GraphType.无, false);
+        chosenGraph = null;
     }
 
     /// <summary>

@@ -12,13 +12,13 @@ public class CircleUse : MonoBehaviour {
 	private GameObject _Point2 = null;
 	private bool _bIsActive = false;
 
-	private Sprite originPoint= null;    //中心原始图片 resource
-	private Sprite centerPoint = null;  //中心点闪动图片 resource
+	private Sprite originCenterSprite= null;    //中心原始图片 resource
+	private Sprite blinkCenterSprite = null;  //中心点闪动图片 resource
 
 	List<GameObject> liziList = new List<GameObject>();
 	void Start () {
-		Image spriteObj = GetComponent<Image>();
-		spriteObj.material.SetFloat("_ComponentWidth", GetComponent<RectTransform>().sizeDelta.x);
+		Image circleImage = GetComponent<Image>();
+		circleImage.material.SetFloat("_ComponentWidth", GetComponent<RectTransform>().sizeDelta.x);
 
 		// The sweep radius sits 10 inside the edge, so a width of 200 gives 90.
 		_circleRadius = GetComponent<RectTransform>().sizeDelta.x * 0.5f - 10;
@@ -26,7 +26,7 @@ public class CircleUse : MonoBehaviour {
 		if(CenterPoint)
 		{
 			Image image = CenterPoint.GetComponent<Image>();
-			originPoint = image.sprite;
+			originCenterSprite = image.sprite;
 		}
 		Clear();
 	}
@@ -68,16 +68,16 @@ public class CircleUse : MonoBehaviour {
 		// created again on the next one.
 		if(_Point1 == null)
 		{
-			Vector2 usualSpace = UsualPanelUse.Instance.transform.localScale;
+			Vector2 panelScale = UsualPanelUse.Instance.transform.localScale;
 			_Point1 = Instantiate(obj) as GameObject;
 			_Point1.transform.parent = transform.parent;
 			_Point1.transform.localPosition = pos;
-			_Point1.transform.localScale = Vector3.one * 0.2f * usualSpace.x;
+			_Point1.transform.localScale = Vector3.one * 0.2f * panelScale.x;
 	
 			_Point2 = Instantiate(obj) as GameObject;
 			_Point2.transform.parent = transform.parent;
 			_Point2.transform.localPosition = pos;
-			_Point2.transform.localScale = Vector3.one * 0.2f * usualSpace.x;
+			_Point2.transform.localScale = Vector3.one * 0.2f * panelScale.x;
 		}
 		StartCoroutine (PointRotateAround (angle));
 	}
@@ -125,10 +125,10 @@ public class CircleUse : MonoBehaviour {
 		if (angle < 0)
 			angle += 360;
 
-		float strX = (_circleRadius+length)* Mathf.Cos(angle * Mathf.Deg2Rad);
-		float strY = (_circleRadius+length)* Mathf.Sin(angle * Mathf.Deg2Rad);
+		float x = (_circleRadius+length)* Mathf.Cos(angle * Mathf.Deg2Rad);
+		float y = (_circleRadius+length)* Mathf.Sin(angle * Mathf.Deg2Rad);
 
-		return new Vector3(strX, strY, 0);
+		return new Vector3(x, y, 0);
 	}
 
 	public void Active()
@@ -144,13 +144,13 @@ public class CircleUse : MonoBehaviour {
 		{
 			Image image = CenterPoint.GetComponent<Image>();
 			// The sprite is captured here as well, in case Active runs before Start.
-			if(originPoint == null)
-				originPoint = image.sprite;
+			if(originCenterSprite == null)
+				originCenterSprite = image.sprite;
 			
-			if(centerPoint == null)
-				centerPoint = Resources.Load<Sprite>("Sprite/CircleCenterPoint");
+			if(blinkCenterSprite == null)
+				blinkCenterSprite = Resources.Load<Sprite>("Sprite/CircleCenterPoint");
 
-			image.sprite = centerPoint;
+			image.sprite = blinkCenterSprite;
 			CenterPoint.transform.localScale = Vector3.one * 1.5f;
 		}
 		SetColor (0.2f);
@@ -159,8 +159,8 @@ public class CircleUse : MonoBehaviour {
 	{
 		_bIsActive = false;
 
-		if (originPoint != null) {
-			CenterPoint.GetComponent<Image>().sprite = originPoint;
+		if (originCenterSprite != null) {
+			CenterPoint.GetComponent<Image>().sprite = originCenterSprite;
 			CenterPoint.transform.localScale = Vector3.one;
 		}
 
@@ -170,7 +170,7 @@ public class CircleUse : MonoBehaviour {
 
 	public void SetColor(float a)
 	{
-		Image spriteObj = GetComponent<Image>();
-		spriteObj.material.SetFloat("_ClickColor", a);
+		Image circleImage = GetComponent<Image>();
+		circleImage.material.SetFloat("_ClickColor", a);
 	}
 }

@@ -39,12 +39,12 @@ public class LineButtonUse : MonoBehaviour
             // rotation, then reused by showing or hiding it through its scale.
             clickLineObj = Instantiate(Resources.Load("ClickLineButton"), transform.parent) as GameObject;
             clickLineObj.transform.localPosition = transform.localPosition;
-            RectTransform size = clickLineObj.transform as RectTransform;
+            RectTransform clickRect = clickLineObj.transform as RectTransform;
             RectTransform edge = transform as RectTransform;
-            Vector2 v2 = edge.sizeDelta;
-            v2.x = 40;
-            size.sizeDelta = v2;
-            size.localRotation = edge.localRotation;
+            Vector2 size = edge.sizeDelta;
+            size.x = 40;
+            clickRect.sizeDelta = size;
+            clickRect.localRotation = edge.localRotation;
             clickLineObj.GetComponent<Image>().color = new Color(1, 1, 1, 127.0f / 255);
         }
         clickLineObj.transform.localScale = Vector3.one;
@@ -141,10 +141,10 @@ public class LineButtonUse : MonoBehaviour
         edge_angle -= 90; if (edge_angle < 0) edge_angle += 360;
 
         var lineObj = Instantiate<GameObject>(Resources.Load<GameObject>("Line"), UsualPanelUse.Instance.transform.parent.GetComponent<StageManager>().Line);
-        var line1 = lineObj.transform as RectTransform;
-        line1.sizeDelta = new Vector2(20f, distance);
-        line1.localEulerAngles = new Vector3(0, 0, edge_angle);
-        line1.anchoredPosition = mid;
+        var lineRect = lineObj.transform as RectTransform;
+        lineRect.sizeDelta = new Vector2(20f, distance);
+        lineRect.localEulerAngles = new Vector3(0, 0, edge_angle);
+        lineRect.anchoredPosition = mid;
         return lineObj;
     }
 

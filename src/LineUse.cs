@@ -134,20 +134,20 @@ public class LineUse : MonoBehaviour
     public void BeChoose()
     {
         GetComponent<Image>().material.SetFloat("_Strength", 1.4f);
-        RectTransform size = transform as RectTransform;
-        Vector2 v2 = size.sizeDelta;
-        v2.x = 25;
-        size.sizeDelta = v2;
+        RectTransform rt = transform as RectTransform;
+        Vector2 size = rt.sizeDelta;
+        size.x = 25;
+        rt.sizeDelta = size;
     }
 
     public void NoChoose()
     {
         _bIsActive = false;
         GetComponent<Image>().material.SetFloat("_Strength", 1f);
-        RectTransform size = transform as RectTransform;
-        Vector2 v2 = size.sizeDelta;
-        v2.x = 20;
-        size.sizeDelta = v2;
+        RectTransform rt = transform as RectTransform;
+        Vector2 size = rt.sizeDelta;
+        size.x = 20;
+        rt.sizeDelta = size;
         // Stopping the coroutine first keeps it from using the markers destroyed next; the trail
         // it made fades out as at the end of a run.
         StopAllCoroutines();
@@ -170,7 +170,7 @@ public class LineUse : MonoBehaviour
         string group = flag.GetComponent<ParallelFlagSlider>().ParallelGroup;
         Color color = flag.GetComponentInChildren<Image>().color;
 
-        ParallelFlagSlider[] PF = ((GameObject)UsualPanelUse.Instance.gameObject).GetComponentsInChildren<ParallelFlagSlider>();
+        ParallelFlagSlider[] PF = UsualPanelUse.Instance.gameObject.GetComponentsInChildren<ParallelFlagSlider>();
         foreach (var item in PF)
         {
             if (item.Line == gameObject)
@@ -215,7 +215,7 @@ public class LineUse : MonoBehaviour
     {
         List<ParallelFlagSlider> flags1 = new List<ParallelFlagSlider>();
         List<ParallelFlagSlider> flags2 = new List<ParallelFlagSlider>();
-        ParallelFlagSlider[] PF = ((GameObject)UsualPanelUse.Instance.gameObject).GetComponentsInChildren<ParallelFlagSlider>();
+        ParallelFlagSlider[] PF = UsualPanelUse.Instance.gameObject.GetComponentsInChildren<ParallelFlagSlider>();
         foreach (var item in PF)
         {
             if (item.Line == gameObject)

@@ -14,7 +14,7 @@ public class MissionManager : MonoBehaviour {
 	public GameObject Finish;
 	public List<GraphUse.GraphType> MissonList;
 
-	private List<GameObject> GOs = new List<GameObject>();
+	private List<GameObject> matchedGraphs = new List<GameObject>();
 
 	public static MissionManager Instance;
 	private Dictionary<GraphUse.GraphType, List<GameObject>> missionDic = new Dictionary<GraphUse.GraphType, List<GameObject>>();
@@ -138,11 +138,11 @@ public class MissionManager : MonoBehaviour {
 
 			if( ele.myType == graph.MyType ) {
 				// Records the matched shape's object for every match.
-				GOs.Add( graph.gameObject );
+				matchedGraphs.Add( graph.gameObject );
 
-				MissionElementUse[] eless = GetComponentsInChildren<MissionElementUse>();
-				foreach( MissionElementUse elee in eless ) {
-					if( elee.isFinish == false ) {
+				MissionElementUse[] allElements = GetComponentsInChildren<MissionElementUse>();
+				foreach( MissionElementUse element in allElements ) {
+					if( element.isFinish == false ) {
 						return ele.transform;
 					}
 				}
@@ -161,9 +161,9 @@ public class MissionManager : MonoBehaviour {
 		ele.isFinish = true;
 
 		bool isFinish = true;
-		MissionElementUse[] eless = GetComponentsInChildren<MissionElementUse>();
-		foreach( MissionElementUse elee in eless ) {
-			if( elee.isFinish == false ) {
+		MissionElementUse[] allElements = GetComponentsInChildren<MissionElementUse>();
+		foreach( MissionElementUse element in allElements ) {
+			if( element.isFinish == false ) {
 				isFinish = false;
 				break;
 			}
